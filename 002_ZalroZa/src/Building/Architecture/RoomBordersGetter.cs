@@ -1,0 +1,12 @@
+namespace ZalroZa.Building.Architecture
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class RoomBordersGetter
+    {
+        public RoomBordersGetter()
+        {
+        }
+    }
+}

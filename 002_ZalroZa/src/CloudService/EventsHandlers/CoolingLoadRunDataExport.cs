@@ -1,0 +1,65 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Newtonsoft.Json;
+using System;
+using System.IO;
+using System.IO.Compression;
+using Serilog;
+using Serilog.Events;
+using ZalroZa.Building.Architecture;
+using ZalroZa.Building.EnergyAnalysis;
+using ZalroZa.CloudService.Exceptions;
+using ZalroZa.CloudService.Messages;
+using ZalroZa.DB;
+using ZalroZa.Building.Exceptions;
+using ZalroZa.Interface;
+using ZalroZa.Interface.Forms;
+using ZalroZa.Library;
+using ZalroZa.Library.Errors;
+using ZalroZa.Library.Revit;
+using ZalroZa.Resources;
+using ZalroZa.Settings;
+using ZalroZa.Library.MacOS;
+using ZalroZa.Building.Architecture;
+using ZalroZa.Building;
+using Document = Autodesk.Revit.DB.Document;
+using System.Net.Http;
+using Microsoft.VisualBasic;
+using ZalroZa.Building.EnergyAnalysis.GBXML;
+using FileStream = System.IO.FileStream;
+using ZalroZa.Building.BuildingOptions;
+using ZalroZa.Building.EnergyAnalysis.S3D;
+using ZalroZa.Building;
+using static Autodesk.Revit.DB.SpecTypeId;
+using Autodesk.Revit.UI.Selection;
+using ZalroZa.Building.EnergyAnalysis;
+
+namespace ZalroZa.CloudService.EventsHandlers
+{
+    /// <summary>
+    /// Handles the cooling-load message by importing the results into the active model.
+    /// </summary>
+    internal class CoolingLoadRunDataExport : IEvent
+    {
+        public void Handle(dynamic data)
+        {
+            Browser.Instance.Close();
+            try
+            {
+                // Results are imported only for the CH region; other regions just reopen the
+                // project window.
+                if (RuntimeSettings.RegionConfig.Region == Region.CH)
+                {
+                    CoolingLoadResult.Import(RuntimeSettings.Current.UIApp, data["results"].ToString());
+                }
+
+                // Inside the try, so an import failure skips reopening the window.
+                ProjectWindowOpener.Open((string)data["kpId"]);
+            } catch (Exception ex)
+            {
+                ErrorHandler.Instance.Handle(ex);
+            }
+           
+        }
+    }
+}

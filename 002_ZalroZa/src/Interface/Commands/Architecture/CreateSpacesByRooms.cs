@@ -1,0 +1,26 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using ZalroZa.Building.Architecture;
+using ZalroZa.DB;
+using ZalroZa.Rooms;
+
+namespace ZalroZa.Interface.Commands.Architecture
+{
+    [Transaction(TransactionMode.Manual)]
+    internal class CreateSpacesByRooms : ZalroZaExternalCommandBase
+    {
+        /// <summary>
+        /// Wait blocks the Revit thread until spaces are created from rooms; a failure surfaces as
+        /// an AggregateException handled by the base class.
+        /// </summary>
+        protected override Result ExecuteCore(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            CloudDocument cloudDoc = new CloudDocument(commandData.Application.ActiveUIDocument.Document);
+
+            SpaceCreator.CreateSpaces(cloudDoc,CreationType.BY_ROOMS).Wait();
+               
+            return Result.Succeeded;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Newtonsoft.Json.Linq;
+
+namespace ZalroZa.Library.Interfaces
+{
+    /// <summary>
+    /// Serializes an item to a JSON object.
+    /// </summary>
+    internal interface IJsonObject
+    {
+        JObject ToJsonObject();
+    }
+}

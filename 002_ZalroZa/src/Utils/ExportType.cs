@@ -1,0 +1,18 @@
+using CoreWCFCommonLib.Locateable;
+using ZalroZa.Library;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Newtonsoft.Json.Linq;
+using ZalroZa.Resources;
+using Vertex = Autodesk.Revit.DB.XYZ;
+
+namespace ZalroZa.Utils
+{
+    /// <summary>
+    /// Model export formats.
+    /// </summary>
+    public enum ExportType
+    {
+        IFC,
+    }
+}
