@@ -1,7 +1,5 @@
 using CefSharp;
-using CefSharp.DevTools.Fetch;
 using CefSharp.Wpf;
-using HCPCallbackBehavior;
 using Newtonsoft.Json;
 using Serilog;
 using System;
@@ -135,6 +133,7 @@ namespace ZalroZa
             // The XAML-declared browser gets no context menu handler here; the MenuHandler set at
             // the end of the constructor covers that.
             Browser.DownloadHandler = new DownloadHandler();
+            Browser.LifeSpanHandler = new LifeSpanHandler();
 
 
             Browser.JavascriptMessageReceived += HCPCallbackObject.Instance.OnBrowserJavascriptMessageReceived;
