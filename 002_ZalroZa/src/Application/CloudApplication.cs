@@ -1,26 +1,18 @@
 using System.Windows;
 using System.Windows.Media;
-using ZalroZa.Resources.Styles;
 using ZalroZa.Resources;
 using ZalroZa.Settings;
 using System;
 using Serilog;
-using ZalroZa.CloudService;
 using static System.Net.WebRequestMethods;
-using ZalroZa.API.CloudService;
 using System.Net.NetworkInformation;
 using System.Text.Json;
 using Newtonsoft.Json;
-using ZalroZa.Settings.Analytics;
-using ZalroZa.Core;
-using CoreWCF.Configuration;
-using CoreWCF.Channels;
 using Window = System.Windows.Window;
 using Point = System.Drawing.Point;
 using Environment = System.Environment;
 using System.Collections.Concurrent;
 using System.Net.Http;
-using CoreWCF;
 
 namespace ZalroZa.Application
 {

@@ -404,7 +404,7 @@ namespace ZalroZa.DB
             ArchitectureSpatialElementType spatialType = new EnergyAnalysisSettingsModel(RevitDocument).SpatialElementType;
 
             SpatialElement spatialElement = null;
-            if (spatialType == ArchitectureSpatialElementType.Room)
+            if (spatialType == ArchitectureSpatialElementType.Rooms)
             {
                 foreach (Document document in Documents)
                 {

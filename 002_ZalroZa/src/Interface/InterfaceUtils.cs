@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using ZalroZa.Interface.Commands;
 using ZalroZa.Settings;
 
 namespace ZalroZa.Interface

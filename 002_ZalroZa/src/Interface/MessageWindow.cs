@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using ZalroZa.Utils;
+using TaskDialog = Autodesk.Revit.UI.TaskDialog;
 
 namespace ZalroZa.Interface
 {

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Windows;
 using ZalroZa;
 using ZalroZa.Interface;
-using ZalroZa.USTUtils;
-using ZalroZa.Utils.FileUtils;
 
 namespace ZalroZa.Library
 {

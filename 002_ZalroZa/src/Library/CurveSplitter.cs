@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalroZa.Platforms.ViewModels;
 using ZalroZa.Utils;
 
 namespace ZalroZa.Library

@@ -8,7 +8,7 @@ using ZalroZa.Building.Architecture;
 using ZalroZa.DB;
 using ZalroZa.Settings;
 using ZalroZa.Utils;
-using ZalroZa.Utils.Comparers;
+using static ZalroZa.Utils.Comparers;
 using static ClipperLib.Clipper;
 using static System.Collections.Specialized.BitVector32;
 using Area = Autodesk.Revit.DB.Area;

@@ -1,6 +1,5 @@
 using RBush;
 using ZalroZa.Building.Architecture;
-using ZalroZa.Building.Sapr;
 
 namespace ZalroZa.Library;
 
@@ -33,20 +32,22 @@ internal class PointToSegmentProjectionResult
 internal class RBushPoint : Vector, ISpatialData
 {
     public readonly CloudRoomBorderElement BorderElement;
-    private readonly Envelope _Envelope;
+    private readonly RBush.Envelope _Envelope;
+
+    public ref readonly RBush.Envelope Envelope => ref _Envelope;
 
     /// <summary>
     /// Without a border element, BorderElement stays null.
     /// </summary>
     public RBushPoint(Vector v) : base(v)
     {
-        _Envelope = new Envelope(v.X, v.Y, v.X, v.Y);
+        _Envelope = new RBush.Envelope(v.X, v.Y, v.X, v.Y);
     }
 
 
     public RBushPoint(Vector v, CloudRoomBorderElement borderElement) : base(v)
     {
-        _Envelope = new Envelope(v.X, v.Y, v.X, v.Y);
+        _Envelope = new RBush.Envelope(v.X, v.Y, v.X, v.Y);
         BorderElement = borderElement;
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using ZalroZa.Library.Services;
 using ZalroZa.Library.Interfaces;
 
 namespace ZalroZa.Library

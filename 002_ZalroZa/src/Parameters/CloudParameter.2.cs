@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using ZalroZa.Exceptions;
 using System;
 using System.Text;
-using ZalroZa.Badges;
 using ZalroZa.Library.Errors;
 using ZalroZa.Resources;
 

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using ZalroZa.DB;
-using ZalroZa.Library.Other;
 using ZalroZa.Resources;
 using Messages = ZalroZa.Resources.Messages;
 

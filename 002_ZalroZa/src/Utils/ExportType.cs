@@ -1,7 +1,5 @@
-using CoreWCFCommonLib.Locateable;
 using ZalroZa.Library;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.ExtensibleStorage;
 using Newtonsoft.Json.Linq;
 using ZalroZa.Resources;
 using Vertex = Autodesk.Revit.DB.XYZ;

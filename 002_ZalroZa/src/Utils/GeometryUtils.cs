@@ -12,7 +12,7 @@ using ZalroZa.Settings;
 
 namespace ZalroZa.Utils
 {
-    class GeometryUtils
+    static class GeometryUtils
     {
         /// <summary>
         /// Вычисление геометрических параметров элемента относительно глобальной системы координат
@@ -31,7 +31,7 @@ namespace ZalroZa.Utils
         /// </summary>
         /// <param name="face">поверхность</param>
         /// <returns></returns>
-        public static XYZ ComputeSurfaceCentroid(Face face)
+        public static XYZ ComputeSurfaceCentroid(this Face face)
         {
             Mesh triangulation = face.Triangulate();
 
@@ -178,7 +178,7 @@ namespace ZalroZa.Utils
         /// <param name="layerType"></param>
         /// <param name="triangulateNonPlanarSurfaces">Брать ли триангуляцию для криволийнейных поверхностей?</param>
         /// <returns>Все выпуклые многоугольники</returns>
-        public static FacesContainer GetElementFaces(Element element,
+        public static FacesContainer GetElementFaces(this Element element,
             FacesType facesType,
             bool collectVoids = true,
             bool includeNonVisibleElements = false,
@@ -2196,7 +2196,7 @@ namespace ZalroZa.Utils
         /// </summary>
         /// <param name="element">объект</param>
         /// <returns></returns>
-        public static BoundingBoxXYZ GetBoundingBox(Element element)
+        public static BoundingBoxXYZ GetBoundingBox(this Element element)
         {
             return TryComputeBoundingBox(element);
         }
@@ -2396,7 +2396,7 @@ namespace ZalroZa.Utils
             };
         }
 
-        public static int? GetHexColor(ElementId materialId, Document document)
+        public static int? GetHexColor(this ElementId materialId, Document document)
         {
             Color color = null;
 

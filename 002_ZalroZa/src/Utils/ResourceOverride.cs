@@ -21,7 +21,7 @@ namespace ZalroZa.Utils
                 {typeof(Labels), GetRegionManager(nameof(Labels))},
                 {typeof(MainMenu), GetRegionManager(nameof(MainMenu))},
                 {typeof(Messages), GetRegionManager(nameof(Messages))},
-                {typeof(Parameters), GetRegionManager(nameof(Parameters))},
+                {typeof(Resources.Parameters), GetRegionManager(nameof(Resources.Parameters))},
                 {typeof(UnknownErrors), GetRegionManager(nameof(UnknownErrors))},
                 {typeof(Warnings), GetRegionManager(nameof(Warnings))}
             };
@@ -38,7 +38,7 @@ namespace ZalroZa.Utils
             // and any other region throws.
             return RuntimeSettings.RegionConfig.Region switch
             {
-                PluginRegion.Air => new ResourceManager($"{nameof(ZalroZa)}.{nameof(Resources)}.{name}", assembly),
+                PluginRegion.RU => new ResourceManager($"{nameof(ZalroZa)}.{nameof(Resources)}.{name}", assembly),
                 PluginRegion.EU => new ResourceManager($"{nameof(ZalroZa)}.{nameof(Resources)}.Dalnotix.{name}", assembly),
                 _ => throw new ArgumentOutOfRangeException()
             };

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
-using ZalroZa.Revit.API.Utils;
 
 namespace ZalroZa.Utils
 {

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using Autodesk.Revit.DB;
 using MoreLinq;
 using Newtonsoft.Json.Linq;
@@ -6,11 +10,9 @@ using Serilog;
 using ZalroZa.DB;
 using ZalroZa.Interface;
 using ZalroZa.Library;
-using ZalroZa.Library.Enums;
 using ZalroZa.Library.Interfaces;
 using ZalroZa.Parameters;
 using ZalroZa.Settings;
-using ZalroZa.UI;
 using ElementId = Autodesk.Revit.DB.ElementId;
 using Transform = Autodesk.Revit.DB.Transform;
 

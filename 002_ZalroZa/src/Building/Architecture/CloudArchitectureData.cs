@@ -2,13 +2,9 @@ using Autodesk.Revit.DB;
 using System;
 using ZalroZa.DB;
 using ZalroZa.Library;
-using Int = ZalroZa.Utils.Int;
 using Room = Autodesk.Revit.DB.Architecture.Room;
-using Object = ZalroZa.Utils.Object;
 using ZalroZa.Utils;
-using ZalroZa.Settings.Analytics;
 using ZalroZa.Parameters;
-using ZalroZa.Revit;
 using ZalroZa.Interface.Forms;
 using ZalroZa.Resources;
 using Newtonsoft.Json;
@@ -16,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using Element = Autodesk.Revit.DB.Element;
 using Autodesk.Revit.DB.Architecture;
 using ZalroZa.Building.EnergyAnalysis;
-using ZalroZa.Parameters.Interfaces;
 
 namespace ZalroZa.Building.Architecture
 {
@@ -42,8 +37,9 @@ namespace ZalroZa.Building.Architecture
 
     internal enum ColumnShape
     {
-        SQUARE,
-        RECTANGULAR,
+        circle,
+        rectangle,
+        ISLAND,
     }
 
     /// <summary>

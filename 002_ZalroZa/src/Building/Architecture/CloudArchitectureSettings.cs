@@ -7,6 +7,7 @@ using ZalroZa.Exceptions;
 using ZalroZa.Library;
 using ZalroZa.Parameters;
 using ZalroZa.Utils;
+using LevelType = ZalroZa.Library.LevelType;
 
 namespace ZalroZa.Building.Architecture
 {

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Newtonsoft.Json.Linq;
 using ZalroZa.DB;

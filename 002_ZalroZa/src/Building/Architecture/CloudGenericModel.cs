@@ -6,7 +6,6 @@ using ZalroZa.Utils;
 using Autodesk.Revit.DB;
 using Newtonsoft.Json.Linq;
 using ZalroZa.Library;
-using ZalroZa.Architecture;
 using ZalroZa.Settings;
 #if AUTOCAD
 using Mesh = Autodesk.AutoCAD.DatabaseServices.Mesh;

@@ -6,7 +6,6 @@ using ZalroZa.DB;
 using ZalroZa.Library;
 using ZalroZa.Utils;
 using Newtonsoft.Json.Linq;
-using RevitUtils = ZalroZa.Utils.RevitUtils;
 
 namespace ZalroZa.Building.Architecture
 {

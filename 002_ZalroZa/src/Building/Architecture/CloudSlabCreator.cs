@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using ZalroZa.DB;
 using ZalroZa.Library;
-using ZalroZa.Library.Geometry;
 using ZalroZa.Utils;
 
 namespace ZalroZa.Building.Architecture

@@ -487,7 +487,7 @@ namespace ZalroZa.Building.Architecture
 
                 if (element is Panel panel)
                 {
-                    var materialIds = panel.GetMaterialIds(includeInvisibleObjects: false);
+                    var materialIds = panel.GetMaterialIds(false);
                     // A panel is kept when at least one visible material is opaque (transparency
                     // 0) or it has no visible materials. A fully transparent panel is skipped.
                     if (!(materialIds!
@@ -906,7 +906,7 @@ namespace ZalroZa.Building.Architecture
                     if (element is Panel)
                     {
                         Panel panel = (Panel)element;
-                        var materialIds = panel.GetMaterialIds(includeInvisibleObjects: false);
+                        var materialIds = panel.GetMaterialIds(false);
                         bool hasOpaqueMaterial = materialIds
                             .Select(mId => linkedElement.Document.GetElement(mId))
                             .Where(m => m is Material)
@@ -1943,7 +1943,7 @@ namespace ZalroZa.Building.Architecture
                 _Height = Math.Abs(TopElevation - BottomElevation);
             }
 
-            var geometryFaces = GeometryUtils.GetElementFaces(Element);
+            var geometryFaces = GeometryUtils.GetElementFaces(Element, GeometryUtils.FacesType.ALL_FACES);
 
             double maxArea = double.NegativeInfinity;
             foreach (var face in geometryFaces.GetAllFaces())

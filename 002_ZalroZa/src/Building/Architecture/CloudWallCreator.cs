@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using ZalroZa.JSONSerializer;
 
 
 namespace ZalroZa.Building.Architecture

@@ -8,6 +8,7 @@ using ZalroZa.DB;
 using ZalroZa.Library;
 using ZalroZa.Library.Interfaces;
 using ZalroZa.Utils;
+using LevelType = ZalroZa.Library.LevelType;
 
 namespace ZalroZa.Building.Architecture
 {

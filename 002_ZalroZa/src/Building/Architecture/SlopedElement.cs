@@ -15,7 +15,7 @@ namespace ZalroZa.Building.Architecture
 {
     internal class SlopedElement
     {
-        public enum SlopedElementType { SLAB, WALL, CURTAIN_WALL, WINDOW, DOOR }
+        public enum SlopedElementType { SLAB, WALL, CURTAIN_WALL, WINDOW, DOOR, ELEMENT }
 
         int _Id;
         public readonly string GUID;
@@ -339,7 +339,7 @@ namespace ZalroZa.Building.Architecture
 
             double minZ = double.MaxValue, maxZ = double.MinValue;
 
-            List<TCFace> allFaces = _FacesContainer.GetAllFaces();
+            List<TCFace> allFaces = _FacesContainer.GetAllFaces().ToList();
 
             //Try to get bounding box of openings
             foreach (var face in allFaces)
@@ -439,7 +439,7 @@ namespace ZalroZa.Building.Architecture
                 //Rotate normal (For example, there is a BUG with windows, normal vector contains all 0 values apart from 'Y' and geometry is vertical, width does not get calculated properly, thus
                 //we need to rotate vector)
 
-                List<TCFace> allFaces = _FacesContainer.GetAllFaces();
+                List<TCFace> allFaces = _FacesContainer.GetAllFaces().ToList();
 
                 double minZ = double.PositiveInfinity, maxZ = double.NegativeInfinity; ;
 

@@ -12,7 +12,6 @@ using RBush;
 using ZalroZa.DB;
 using ZalroZa.Interface;
 using ZalroZa.Interface.Forms;
-using ZalroZa.Interface.Forms.EnergyAnalysisForms;
 using ZalroZa.Resources;
 using ZalroZa.Library;
 using ZalroZa.Library.Errors;
@@ -642,7 +641,7 @@ namespace ZalroZa.Building.Architecture
                 {
                     var element = new CloudColumn(sourceElement.Id, sourceElement, _Architecture);
                     // Island columns are left out of the border set.
-                    if (element.ColumnShape == CloudColumn.CloudColumnShape.ISLAND)
+                    if (element.ColumnShape == ColumnShape.ISLAND)
                         continue;
 
                     elementList.Add(element);

@@ -9,7 +9,6 @@ using System.Security;
 using System.Text.RegularExpressions;
 using ZalroZa.Building.SplitArchitecture;
 using ZalroZa.DB;
-using ZalroZa.Library.Services;
 using Area = Autodesk.Revit.DB.Area;
 using Level = Autodesk.Revit.DB.Level;
 using Room = Autodesk.Revit.DB.Architecture.Room;

@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 
 using ZalroZa.Building.SplitArchitecture;
 using ZalroZa.Utils;
-using Autodesk.Revit.DB.Structure;
 
 namespace ZalroZa.Building.EnergyAnalysis
 {

@@ -237,6 +237,33 @@ namespace ZalroZa.Building.EnergyAnalysis
     // AnalysisSpace
 
     /// <summary>
+    /// Holder of the part of a space's floor area that lies in one underground zone.
+    /// </summary>
+    internal class AnalysisArea
+    {
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="area">The area, in internal units.</param>
+        /// <param name="undergroundZone">The number of the underground zone.</param>
+        public AnalysisArea(double area, int undergroundZone)
+        {
+            Area = area;
+            UndergroundZone = undergroundZone;
+        }
+
+        /// <summary>
+        /// The area, in internal units.
+        /// </summary>
+        public double Area { get; }
+        /// <summary>
+        /// The number of the underground zone.
+        /// </summary>
+        public int UndergroundZone { get; }
+    }
+    // AnalysisArea
+
+    /// <summary>
     /// Holder of surface data, defined by a wall, a floor etc.
     /// </summary>
     internal class AnalysisSurface

@@ -5,9 +5,7 @@ using ZalroZa.DB;
 using ZalroZa.Library;
 using ZalroZa.Library.Interfaces;
 using ZalroZa.Parameters;
-using ZalroZa.Revit;
 using ZalroZa.Utils;
-using Object = ZalroZa.Utils.Object;
 using Parameter = Autodesk.Revit.DB.Parameter;
 using Vertex = Autodesk.Revit.DB.XYZ;
 

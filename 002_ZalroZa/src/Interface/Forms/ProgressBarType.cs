@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using ZalroZa.Library.Other;
 using Thread = System.Threading.Thread;
 
 namespace ZalroZa.Interface.Forms

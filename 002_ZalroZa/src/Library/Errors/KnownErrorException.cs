@@ -1,5 +1,4 @@
 using System;
-using ZalroZa.Library.Services;
 
 namespace ZalroZa.Library.Errors
 {

@@ -1,0 +1,32 @@
+// Stand-in for the Revit API (the host program, which is not to be had here): plain types that
+// keep what they are given; what only Revit computes comes back empty.
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Mechanical;
+
+namespace Autodesk.Revit.DB.Mechanical
+{
+    public class Space : SpatialElement
+    {
+        public double BaseOffset { get; set; }
+
+        public double DesignHeatingLoad { get; set; }
+
+        public double LimitOffset { get; set; }
+
+        public Level UpperLimit { get; set; }
+
+        public double Volume { get; set; }
+
+        public Zone Zone { get; set; }
+
+        protected override double TopElevation => (UpperLimit ?? Level)?.Elevation + LimitOffset ?? 0;
+    }
+
+    public class Zone : Element
+    {
+        public double HeatingSetPoint { get; set; }
+    }
+}
