@@ -285,7 +285,7 @@ namespace Autodesk.Revit.DB
         /// </summary>
         public Parameter AddParameter(Definition definition, object value = null)
         {
-            var parameter = get_Parameter(definition);
+            var parameter = _Parameters.FirstOrDefault(p => p.Definition?.Name == definition.Name);
             if (parameter == null)
             {
                 parameter = new Parameter(definition, value) { Element = this };

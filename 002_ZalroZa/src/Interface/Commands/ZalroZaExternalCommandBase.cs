@@ -4,7 +4,6 @@ using Autodesk.Revit.UI;
 using Serilog;
 using System;
 using System.Diagnostics;
-using ZalroZa.Forms;
 using ZalroZa.Interface.Forms.ViewModels;
 using ZalroZa.Library.Errors;
 using ZalroZa.Settings;
