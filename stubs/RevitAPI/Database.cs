@@ -232,6 +232,13 @@ namespace Autodesk.Revit.DB
 
         public IEnumerable<Parameter> Parameters => _BuiltInParameters.Values.Concat(_Parameters);
 
+        private readonly Dictionary<Guid, ExtensibleStorage.Entity> _Entities = new Dictionary<Guid, ExtensibleStorage.Entity>();
+
+        public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) =>
+            _Entities.TryGetValue(schema.GUID, out var entity) ? entity : new ExtensibleStorage.Entity();
+
+        public void SetEntity(ExtensibleStorage.Entity entity) => _Entities[entity.Schema.GUID] = entity;
+
         public ElementId GetTypeId() => TypeId;
 
         public bool HasPhases() => CreatedPhaseId != ElementId.InvalidElementId;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -45,12 +46,118 @@ namespace ZalroZa.Building.Architecture
         public double ShaftsWinterTemperature = 22;
         public double ShaftsSummerTemperature = 22;
 
+        /// <summary>
+        /// The settings live on the project information, as one JSON text in an extensible-storage
+        /// entity of this schema.
+        /// </summary>
+        private static readonly Guid SettingsSchemaGuid = new Guid("3c5d8e2a-6b41-4f0e-9a57-2d1f8c6b7e90");
+        private const string SettingsFieldName = "Settings";
+
+        /// <summary>
+        /// Reads the settings saved in the document; a document without them gives the defaults.
+        /// </summary>
         public EnergyAnalysisSettingsModel(Document document)
         {
+            _CloudDocument = new CloudDocument(document);
+            var entity = ElementsGetter.GetProjectInfoCloudElement(document).Element.GetEntity(GetSettingsSchema());
+            if (!entity.IsValid())
+            {
+                return;
+            }
+
+            var settings = JObject.Parse(entity.Get<string>(SettingsFieldName));
+            SpatialElementType = Enum.Parse<ArchitectureSpatialElementType>((string)settings["spatialElementType"]);
+            DontGetOtherPhasesElements = (bool)settings["dontGetOtherPhasesElements"];
+            DontSplitVerticalSurfacesByZones = (bool)settings["dontSplitVerticalSurfacesByZones"];
+            Phase = (string)settings["phase"];
+            PassMiddleBasedLevelsWhileBuildingVerticalSurfaces = (bool)settings["passMiddleBasedLevelsWhileBuildingVerticalSurfaces"];
+            GroundLevel = (double)settings["groundLevel"];
+            PlinthLevel = (double)settings["plinthLevel"];
+            CollectRoomsBaseLevels = (bool)settings["collectRoomsBaseLevels"];
+            CollectSelectedLevels = (bool)settings["collectSelectedLevels"];
+            CreateSpacesAtSlabsLevels = (bool)settings["createSpacesAtSlabsLevels"];
+            CreateRadiators = (bool)settings["createRadiators"];
+            MaxWallThickness = (double)settings["maxWallThickness"];
+            RoomsSummerPeriodTemperature = (double)settings["roomsSummerPeriodTemperature"];
+            RoomsWinterPeriodTemperature = (double)settings["roomsWinterPeriodTemperature"];
+            ShaftsWinterTemperature = (double)settings["shaftsWinterTemperature"];
+            ShaftsSummerTemperature = (double)settings["shaftsSummerTemperature"];
+
+            foreach (var level in JObject.Parse((string)settings["selectedLevels"])["levels"])
+            {
+                SelectedLevels[(double)level["elevation"]] = (string)level["name"];
+            }
+            foreach (var section in JObject.Parse((string)settings["selectedSectionNames"])["sections"])
+            {
+                SelectedSectionNames[(string)section["number"]] = true;
+            }
+            foreach (var level in JObject.Parse((string)settings["selectedLevelTypes"])["levels"])
+            {
+                SelectedLevelTypes[(string)level["levelGuid"]] = new LevelType((string)level["type"], (LevelType.LocationType)int.Parse((string)level["locationType"]))
+                {
+                    ParentGuid = (string)level["parentGuid"],
+                    IsBaseLevel = (bool)level["isBaseLevel"]
+                };
+            }
+            foreach (var family in JObject.Parse((string)settings["selectedFamiliesToExist"])["families"])
+            {
+                SelectedFamiliesToExist[(string)family["guid"]] = true;
+            }
         }
-        
+
+        /// <summary>
+        /// Writes the settings to the document in a transaction of its own.
+        /// </summary>
         public override void SaveInternal()
         {
+            var settings = new JObject
+            {
+                { "spatialElementType", SpatialElementType.ToString() },
+                { "dontGetOtherPhasesElements", DontGetOtherPhasesElements },
+                { "dontSplitVerticalSurfacesByZones", DontSplitVerticalSurfacesByZones },
+                { "phase", Phase },
+                { "passMiddleBasedLevelsWhileBuildingVerticalSurfaces", PassMiddleBasedLevelsWhileBuildingVerticalSurfaces },
+                { "groundLevel", GroundLevel },
+                { "plinthLevel", PlinthLevel },
+                { "collectRoomsBaseLevels", CollectRoomsBaseLevels },
+                { "collectSelectedLevels", CollectSelectedLevels },
+                { "createSpacesAtSlabsLevels", CreateSpacesAtSlabsLevels },
+                { "createRadiators", CreateRadiators },
+                { "maxWallThickness", MaxWallThickness },
+                { "roomsSummerPeriodTemperature", RoomsSummerPeriodTemperature },
+                { "roomsWinterPeriodTemperature", RoomsWinterPeriodTemperature },
+                { "shaftsWinterTemperature", ShaftsWinterTemperature },
+                { "shaftsSummerTemperature", ShaftsSummerTemperature },
+                { "selectedLevels", SerializeSelectedLevels() },
+                { "selectedSectionNames", SerializeSectionNumbers() },
+                { "selectedLevelTypes", SerializeSelectedTypicalLevels() },
+                { "selectedFamiliesToExist", SerializeSelectedFamilies() }
+            };
+
+            var document = _CloudDocument.RevitDocument;
+            var entity = new Entity(GetSettingsSchema());
+            entity.Set(SettingsFieldName, settings.ToString(Formatting.None));
+
+            using (var transaction = new Transaction(document, "Save energy analysis settings"))
+            {
+                transaction.Start();
+                ElementsGetter.GetProjectInfoCloudElement(document).Element.SetEntity(entity);
+                transaction.Commit();
+            }
+        }
+
+        private static Schema GetSettingsSchema()
+        {
+            var schema = Schema.Lookup(SettingsSchemaGuid);
+            if (schema != null)
+            {
+                return schema;
+            }
+
+            var builder = new SchemaBuilder(SettingsSchemaGuid);
+            builder.SetSchemaName("ZalroZaEnergyAnalysisSettings");
+            builder.AddSimpleField(SettingsFieldName, typeof(string));
+            return builder.Finish();
         }
 
         /// <summary>
