@@ -52,8 +52,13 @@ namespace Autodesk.Revit.Creation
 
         public Space NewSpace(Level level, UV point) => NewSpace(level, point, null);
 
-        private Space NewSpace(Level level, UV point, Phase phase) =>
-            DBDocument.Add(new Space
+        /// <summary>
+        /// A space on the level at the point, bounded above by its own level; it has the
+        /// parameters of a space from the start, holding what its properties hold.
+        /// </summary>
+        private Space NewSpace(Level level, UV point, Phase phase)
+        {
+            var space = DBDocument.Add(new Space
             {
                 LevelId = level.Id,
                 UpperLimit = level,
@@ -61,6 +66,13 @@ namespace Autodesk.Revit.Creation
                 CreatedPhaseId = phase?.Id ?? ElementId.InvalidElementId,
                 Category = new Category(BuiltInCategory.OST_MEPSpaces)
             });
+            space.SetParameter(BuiltInParameter.ROOM_NUMBER, space.Number);
+            space.SetParameter(BuiltInParameter.ROOM_LOWER_OFFSET, space.BaseOffset);
+            space.SetParameter(BuiltInParameter.ROOM_UPPER_OFFSET, space.LimitOffset);
+            space.SetParameter(BuiltInParameter.ROOM_UPPER_LEVEL, level.Id);
+            space.SetParameter(BuiltInParameter.IFC_GUID, null);
+            return space;
+        }
 
         private XYZ ToPoint(ElementId levelId, UV point) => new XYZ(point.U, point.V, (DBDocument.GetElement(levelId) as Level)?.Elevation ?? 0);
     }

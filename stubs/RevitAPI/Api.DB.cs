@@ -78,6 +78,7 @@ namespace Autodesk.Revit.DB
         ROOF_LEVEL_OFFSET_PARAM = -1001701,
         ROOM_BOUNDING = -1008988,
         ROOM_DESIGN_HEATING_LOAD_PARAM = -1008987,
+        ROOM_DESIGN_COOLING_LOAD_PARAM = -1008000,
         ROOM_LOWER_OFFSET = -1008986,
         ROOM_NAME = -1008985,
         ROOM_NUMBER = -1008984,
@@ -334,7 +335,9 @@ namespace Autodesk.Revit.DB
 
     public class FilledRegion : Element
     {
-        public IList<CurveLoop> GetBoundaries() => new List<CurveLoop>();
+        public IList<CurveLoop> Boundaries { get; } = new List<CurveLoop>();
+
+        public IList<CurveLoop> GetBoundaries() => Boundaries;
     }
 
     public class FillPattern

@@ -53,6 +53,16 @@ namespace Autodesk.Revit.UI
 
     public class UIControlledApplication
     {
+        /// <summary>
+        /// Raised when Revit is idle, with the UIApplication as its sender.
+        /// </summary>
+        public event System.EventHandler<Events.IdlingEventArgs> Idling;
+
+        /// <summary>
+        /// Plays Revit's part: raises Idling once.
+        /// </summary>
+        public void RaiseIdling(UIApplication uiApplication) => Idling?.Invoke(uiApplication, new Events.IdlingEventArgs());
+
         public List<string> RibbonTabs { get; } = new List<string>();
 
         public List<RibbonPanel> RibbonPanels { get; } = new List<RibbonPanel>();
@@ -201,5 +211,12 @@ namespace Autodesk.Revit.UI
 
         public static TaskDialogResult Show(string title, string mainInstruction) =>
             new TaskDialog(title) { MainInstruction = mainInstruction }.Show();
+    }
+}
+
+namespace Autodesk.Revit.UI.Events
+{
+    public class IdlingEventArgs : System.EventArgs
+    {
     }
 }

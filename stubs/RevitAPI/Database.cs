@@ -738,10 +738,15 @@ namespace Autodesk.Revit.DB
         public double ProjectElevation { get; set; }
 
         /// <summary>
-        /// Adds a level at the elevation (feet, above the project base point).
+        /// Adds a level at the elevation (feet, above the project base point), with its
+        /// elevation parameter.
         /// </summary>
-        public static Level Create(Document document, double elevation) =>
-            document.Add(new Level { Elevation = elevation, ProjectElevation = elevation, Name = "Level " + elevation, Category = new Category(BuiltInCategory.OST_Levels) });
+        public static Level Create(Document document, double elevation)
+        {
+            var level = document.Add(new Level { Elevation = elevation, ProjectElevation = elevation, Name = "Level " + elevation, Category = new Category(BuiltInCategory.OST_Levels) });
+            level.SetParameter(BuiltInParameter.LEVEL_ELEV, elevation);
+            return level;
+        }
 
         public ElementId FindAssociatedPlanViewId() =>
             new FilteredElementCollector(Document).OfType<ViewPlan>().FirstOrDefault(v => v.GenLevel?.Id == Id)?.Id ?? ElementId.InvalidElementId;

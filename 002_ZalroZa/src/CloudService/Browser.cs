@@ -9,8 +9,6 @@ namespace ZalroZa.CloudService
 	using Serilog;
 	using ZalroZa.Utils;
 
-	using Ifc2x3 = Xbim.Ifc2x3;
-	using Ifc4 = Xbim.Ifc4;
 
 	/// <summary>
 	/// Runs the external CoreWCFBrowser.exe helper and sends it messages through Service. At most

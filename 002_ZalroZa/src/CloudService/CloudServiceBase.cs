@@ -1,4 +1,3 @@
-using ZalroZa.Result;
 using ZalroZa.Utils;
 
 namespace ZalroZa.CloudService

@@ -7,6 +7,7 @@ using System.Windows;
 using CoreWCF.Channels;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 
 namespace ZalroZa.CloudService
 {

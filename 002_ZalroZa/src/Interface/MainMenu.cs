@@ -1,5 +1,6 @@
 using System.Reflection;
 using Autodesk.Revit.UI;
+using ZalroZa.Interface.Commands.Architecture;
 using ZalroZa.Interface.Commands.EnergyAnalysis;
 using ZalroZa.Settings;
 using Image = System.Windows.Controls.Image;

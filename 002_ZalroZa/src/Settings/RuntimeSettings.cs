@@ -45,6 +45,18 @@ namespace ZalroZa.Settings
         public static void Initialize(UIControlledApplication application)
         {
             Initialize((UIApplication)null);
+
+            // Page events queued by the cloud service are handled when Revit is idle; Idling's
+            // sender is the host application, handed over here if no command has done it yet.
+            application.Idling += (sender, e) =>
+            {
+                if (!IsInitialized)
+                {
+                    Initialize((UIApplication)sender);
+                }
+
+                CloudService.EventHandler.Instance.Application_OnIdling();
+            };
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Threading.Tasks;
 using ZalroZa.Building;
-using ZalroZa.Building.BuildingOptions;
 using ZalroZa.Building.Architecture;
 using ZalroZa.DB;
 using ZalroZa.Interface;

@@ -8,10 +8,7 @@ using Serilog;
 using Serilog.Events;
 using ZalroZa.Building.Architecture;
 using ZalroZa.Building.EnergyAnalysis;
-using ZalroZa.CloudService.Exceptions;
-using ZalroZa.CloudService.Messages;
 using ZalroZa.DB;
-using ZalroZa.Building.Exceptions;
 using ZalroZa.Interface;
 using ZalroZa.Interface.Forms;
 using ZalroZa.Library;
@@ -19,18 +16,13 @@ using ZalroZa.Library.Errors;
 using ZalroZa.Library.Revit;
 using ZalroZa.Resources;
 using ZalroZa.Settings;
-using ZalroZa.Library.MacOS;
 using ZalroZa.Building.Architecture;
 using ZalroZa.Building;
 using Document = Autodesk.Revit.DB.Document;
 using System.Net.Http;
 using Microsoft.VisualBasic;
-using ZalroZa.Building.EnergyAnalysis.GBXML;
 using FileStream = System.IO.FileStream;
-using ZalroZa.Building.BuildingOptions;
-using ZalroZa.Building.EnergyAnalysis.S3D;
 using ZalroZa.Building;
-using static Autodesk.Revit.DB.SpecTypeId;
 using Autodesk.Revit.UI.Selection;
 using ZalroZa.Building.EnergyAnalysis;
 
@@ -46,9 +38,9 @@ namespace ZalroZa.CloudService.EventsHandlers
             Browser.Instance.Close();
             try
             {
-                // Results are imported only for the CH region; other regions just reopen the
+                // Results are imported only for the EU region; other regions just reopen the
                 // project window.
-                if (RuntimeSettings.RegionConfig.Region == Region.CH)
+                if (RuntimeSettings.RegionConfig.Region == PluginRegion.EU)
                 {
                     CoolingLoadResult.Import(RuntimeSettings.Current.UIApp, data["results"].ToString());
                 }

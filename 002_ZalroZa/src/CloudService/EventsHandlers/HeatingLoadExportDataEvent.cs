@@ -4,7 +4,6 @@ using System.IO;
 using Serilog;
 using ZalroZa.Building.Architecture;
 using ZalroZa.Building;
-using ZalroZa.CloudService.Messages;
 using ZalroZa.DB;
 using ZalroZa.Building.EnergyAnalysis;
 using ZalroZa.Interface;

@@ -6,8 +6,6 @@ using ZalroZa.Settings;
 using Autodesk.Revit.DB;
 using ZalroZa.DB;
 using ZalroZa.Building.Architecture;
-using ZalroZa.Building.Enums;
-using ZalroZa.Extensions.CollectionsExtensions;
 using System.Collections.ObjectModel;
 using ZalroZa.Library;
 namespace ZalroZa.Interface.Forms {
@@ -43,7 +41,7 @@ namespace ZalroZa.Interface.Forms {
         private void Init() {
             var doc = new CloudDocument(_RevitDocument);
             _SavedSettings = new EnergyAnalysisSettingsModel(_RevitDocument);
-            foreach (var cloudElement in doc.GetElements(BuiltInCategory.OST_Levels, "", includeLinks: false, withoutModelGroups: true)) {
+            foreach (var cloudElement in doc.GetElements(BuiltInCategory.OST_Levels, "", false, true)) {
                 var level = cloudElement.Element as Level;
                 var toAdd = new LevelCheckBoxObject {
                     Name = level.Name,

@@ -9,10 +9,8 @@ using ZalroZa.Settings;
 using Autodesk.Revit.DB;
 using ZalroZa.DB;
 using ZalroZa.Building.Architecture;
-using ZalroZa.Building.Enums;
-using ZalroZa.Extensions.CollectionsExtensions;
 using System.Collections.ObjectModel;
-using ZalroZa.Utils.Comparers;
+using static ZalroZa.Utils.Comparers;
 using ZalroZa.Library;
 using System.Linq;
 using LevelType = ZalroZa.Library.LevelType;
@@ -67,7 +65,7 @@ namespace ZalroZa.Interface.Forms {
             var doc = new CloudDocument(_RevitDocument);
             _SavedSettings = new EnergyAnalysisSettingsModel(_RevitDocument);
 
-            foreach (var cloudElement in doc.GetElements(BuiltInCategory.OST_Levels, "", includeLinks: false, withoutModelGroups: true)) {
+            foreach (var cloudElement in doc.GetElements(BuiltInCategory.OST_Levels, "", false, true)) {
                 var level = cloudElement.Element as Level;
                 // Only the first level found at each project elevation is kept, so a level sharing
                 // an elevation with another never appears in the list.

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ZalroZa.Building.Architecture;
 using ZalroZa.DB;
-using ZalroZa.Rooms;
 
 namespace ZalroZa.Interface.Commands.Architecture
 {

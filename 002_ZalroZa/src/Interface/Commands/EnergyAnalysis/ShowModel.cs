@@ -15,7 +15,7 @@ using ZalroZa.Resources;
 namespace ZalroZa.Interface.Commands.EnergyAnalysis
 {
 	[Transaction(TransactionMode.Manual)]
-	class ShowModel : IExternalCommand
+	public class ShowModel : IExternalCommand
 	{
 		public Result Execute(ExternalCommandData commandData,
 			ref string message, ElementSet elements)

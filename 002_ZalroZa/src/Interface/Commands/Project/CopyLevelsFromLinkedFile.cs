@@ -8,19 +8,16 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using ZalroZa.DB;
-using BiM=ZalroZa.Library.BiM;
 using ZalroZa.Library.Errors;
 using SET=ZalroZa.Settings;
 using ZalroZa.Resources;
-using ZalroZa.Forms;
-using ZalroZa.Interface.Utils.Bim;
 
 using ZalroZa.Interface.Forms;
 
 namespace ZalroZa.Interface.Commands.Project
 {
     [TransactionAttribute(TransactionMode.Manual)]
-    class CopyLevelsFromLinkedFile : IExternalCommand
+    public class CopyLevelsFromLinkedFile : IExternalCommand
     {
         public Result Execute(ExternalCommandData revit, ref string message, ElementSet elements)
         {

@@ -53,7 +53,7 @@ namespace ZalroZa.Interface.Commands.Project
         {
             DateTime start = DateTime.Now;
             List<Solid> walls = new List<Solid>();
-            foreach (CloudElement element in doc.GetElements(BuiltInCategory.OST_Walls))
+            foreach (CloudElement element in doc.GetElements(BuiltInCategory.OST_Walls, "", false))
             {
                 try
                 {
@@ -80,9 +80,9 @@ namespace ZalroZa.Interface.Commands.Project
                 }
             }
             List<Solid> topElements = new List<Solid>();
-            List<CloudElement> aux = doc.GetElements(BuiltInCategory.OST_Floors);
-            aux.AddRange(doc.GetElements(BuiltInCategory.OST_Ceilings));
-            aux.AddRange(doc.GetElements(BuiltInCategory.OST_Roofs));
+            List<CloudElement> aux = doc.GetElements(BuiltInCategory.OST_Floors, "", false);
+            aux.AddRange(doc.GetElements(BuiltInCategory.OST_Ceilings, "", false));
+            aux.AddRange(doc.GetElements(BuiltInCategory.OST_Roofs, "", false));
             foreach (CloudElement element in aux)
             {
                 try
@@ -188,7 +188,7 @@ namespace ZalroZa.Interface.Commands.Project
         {
             SortedDictionary<double, List<Face>> faceDic = new SortedDictionary<double, List<Face>>();
             var topFaces = GeometryUtils.GetSolidFaces(solid, facesType, elementId);
-            List<TCFace> allFaces = topFaces.GetAllFaces();
+            List<TCFace> allFaces = topFaces.GetAllFaces().ToList();
             foreach (TCFace face in allFaces)
             {
                 if (!faceDic.ContainsKey(face.Area))

@@ -19,7 +19,7 @@ namespace ZalroZa.Interface.Commands.Project
     /// it by picking points until the pick is cancelled.
     /// </summary>
     [Transaction(TransactionMode.Manual)]
-    internal class LoadGroup : IExternalCommand
+    public class LoadGroup : IExternalCommand
     {
 
         public Result Execute(ExternalCommandData revit, ref string message, ElementSet elements)
