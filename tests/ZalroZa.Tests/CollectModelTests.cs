@@ -86,3 +86,83 @@ namespace ZalroZa.Tests
         }
     }
 }
+
+namespace ZalroZa.Tests
+{
+    using System.Collections.Generic;
+    using Newtonsoft.Json.Linq;
+    using ZalroZa.Utils;
+
+    /// <summary>
+    /// The collection's own pieces, as ElementsCollector makes them (its steps open the WinForms
+    /// progress bar, so the test builds the pieces the way those steps do) and as CloudArchitecture
+    /// writes them out.
+    /// </summary>
+    [Collection("RuntimeSettings")]
+    public class CollectedArchitectureTests
+    {
+        public CollectedArchitectureTests()
+        {
+            AddInTestEnvironment.ProvideWindowsPath($"Files/SPF/SPF.{LanguageUtils.GetCurrentLanguageCode()}.txt");
+        }
+
+        private static FamilyInstance Column(Document document, Level level, double width, double depth)
+        {
+            var solid = new Solid();
+            foreach (var z in new[] { 0.0, 10.0 })
+            {
+                var corners = new[] { new XYZ(0, 0, z), new XYZ(width, 0, z), new XYZ(width, depth, z), new XYZ(0, depth, z) };
+                for (var i = 0; i < 4; i++)
+                {
+                    solid.Edges.Append(new Edge(Line.CreateBound(corners[i], corners[(i + 1) % 4])));
+                }
+            }
+
+            var column = document.Add(new FamilyInstance
+            {
+                Name = "Column",
+                Location = new LocationPoint(XYZ.Zero),
+                LevelId = level.Id,
+                Category = new Category(BuiltInCategory.OST_Columns),
+                Geometry = new GeometryElement(new GeometryObject[] { solid }),
+                BoundingBox = new BoundingBoxXYZ { Min = XYZ.Zero, Max = new XYZ(width, depth, 10) }
+            });
+            column.SetParameter(BuiltInParameter.FAMILY_HEIGHT_PARAM, 10.0);
+            return column;
+        }
+
+        [Fact]
+        public void FloorsAndColumnsAreWrittenInMetresAndColumnsTellTheirShape()
+        {
+            var document = new Document();
+            document.Add(new ProjectInfo { Category = new Category(BuiltInCategory.OST_ProjectInformation) });
+            var ground = Level.Create(document, 0);
+            var first = Level.Create(document, 3.2 / 0.3048);
+            var square = Column(document, ground, 1, 1);
+            var oblong = Column(document, ground, 2, 0.5);
+            AddInTestEnvironment.Open(document);
+            var architecture = new CloudArchitecture(new CloudDocument(document), new CloudArchitectureSettings(document));
+
+            foreach (var level in new[] { ground, first })
+            {
+                var floor = new CloudFloor(new CloudElement(level), architecture);
+                architecture.ArchitectureFloors.Add(floor.GUID, floor);
+            }
+            var column = new CloudColumn(new CloudElement(square), architecture);
+            architecture.Columns.Add(column.GUID, column);
+
+            Assert.Equal(ColumnShape.circle, new CloudColumn(square.Id.IntegerValue, new CloudElement(square), architecture).ColumnShape);
+            Assert.Equal(ColumnShape.rectangle, new CloudColumn(oblong.Id.IntegerValue, new CloudElement(oblong), architecture).ColumnShape);
+
+            var json = architecture.ToJsonObject();
+
+            // The element collections go to batch files beside the keys that stay in the object.
+            var creationData = System.IO.Path.Combine(AddInTestEnvironment.OutputDirectory, "Files", "Tmp", "Architecture", "CreationData");
+            var floors = JArray.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(creationData, "floors_0.json")));
+            Assert.Equal(new[] { 0.0, 3.2 }, floors.Select(f => Math.Round((double)f["elevation"], 3)).OrderBy(e => e));
+            Assert.Equal(square.UniqueId, (string)JArray.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(creationData, "columns_0.json"))).Single()["elementGuid"]);
+            Assert.Empty(architecture.ArchitectureFloors);
+            Assert.Equal(document.Title, (string)json["architectureSettings"]["applicationName"]);
+        }
+    }
+}
