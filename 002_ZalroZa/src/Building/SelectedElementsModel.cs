@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.ExtensibleStorage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog;
 using ZalroZa.DB;
 using ZalroZa.Library;
-using ZalroZa.Utils;
 
 namespace ZalroZa.Building
 {
@@ -21,8 +19,7 @@ namespace ZalroZa.Building
         /// <summary>
         /// A schema of its own, beside the one of the energy-analysis settings.
         /// </summary>
-        private static readonly Guid SchemaGuid = new Guid("8e4a1f63-2c7d-4b95-a0e8-5d3b9c17f24a");
-        private const string FieldName = "SelectedElements";
+        private static readonly DocumentStorage Storage = new DocumentStorage(new Guid("8e4a1f63-2c7d-4b95-a0e8-5d3b9c17f24a"), "ZalroZaSelectedElements");
 
         private readonly CloudDocument _CloudDocument;
 
@@ -38,13 +35,13 @@ namespace ZalroZa.Building
         public SelectedElementsModel(Document document)
         {
             _CloudDocument = new CloudDocument(document);
-            var entity = ElementsGetter.GetProjectInfoCloudElement(document).Element.GetEntity(GetSchema());
-            if (!entity.IsValid())
+            var saved = Storage.Read(document);
+            if (saved == null)
             {
                 return;
             }
 
-            foreach (var uniqueId in JObject.Parse(entity.Get<string>(FieldName))["elements"])
+            foreach (var uniqueId in JObject.Parse(saved)["elements"])
             {
                 var element = _CloudDocument.GetElement((string)uniqueId);
                 if (element == null)
@@ -63,30 +60,7 @@ namespace ZalroZa.Building
         public override void SaveInternal()
         {
             var elements = new JObject { { "elements", new JArray(SelectedElements.Keys) } };
-            var entity = new Entity(GetSchema());
-            entity.Set(FieldName, elements.ToString(Formatting.None));
-
-            var document = _CloudDocument.RevitDocument;
-            using (var transaction = new Transaction(document, "Save selected elements"))
-            {
-                transaction.Start();
-                ElementsGetter.GetProjectInfoCloudElement(document).Element.SetEntity(entity);
-                transaction.Commit();
-            }
-        }
-
-        private static Schema GetSchema()
-        {
-            var schema = Schema.Lookup(SchemaGuid);
-            if (schema != null)
-            {
-                return schema;
-            }
-
-            var builder = new SchemaBuilder(SchemaGuid);
-            builder.SetSchemaName("ZalroZaSelectedElements");
-            builder.AddSimpleField(FieldName, typeof(string));
-            return builder.Finish();
+            Storage.Write(_CloudDocument.RevitDocument, elements.ToString(Formatting.None), "Save selected elements");
         }
     }
 }

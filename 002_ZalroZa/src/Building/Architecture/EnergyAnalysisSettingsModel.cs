@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -47,11 +46,9 @@ namespace ZalroZa.Building.Architecture
         public double ShaftsSummerTemperature = 22;
 
         /// <summary>
-        /// The settings live on the project information, as one JSON text in an extensible-storage
-        /// entity of this schema.
+        /// The settings live in the document, as one JSON text.
         /// </summary>
-        private static readonly Guid SettingsSchemaGuid = new Guid("3c5d8e2a-6b41-4f0e-9a57-2d1f8c6b7e90");
-        private const string SettingsFieldName = "Settings";
+        private static readonly DocumentStorage Storage = new DocumentStorage(new Guid("3c5d8e2a-6b41-4f0e-9a57-2d1f8c6b7e90"), "ZalroZaEnergyAnalysisSettings");
 
         /// <summary>
         /// Reads the settings saved in the document; a document without them gives the defaults.
@@ -59,13 +56,13 @@ namespace ZalroZa.Building.Architecture
         public EnergyAnalysisSettingsModel(Document document)
         {
             _CloudDocument = new CloudDocument(document);
-            var entity = ElementsGetter.GetProjectInfoCloudElement(document).Element.GetEntity(GetSettingsSchema());
-            if (!entity.IsValid())
+            var saved = Storage.Read(document);
+            if (saved == null)
             {
                 return;
             }
 
-            var settings = JObject.Parse(entity.Get<string>(SettingsFieldName));
+            var settings = JObject.Parse(saved);
             SpatialElementType = Enum.Parse<ArchitectureSpatialElementType>((string)settings["spatialElementType"]);
             DontGetOtherPhasesElements = (bool)settings["dontGetOtherPhasesElements"];
             DontSplitVerticalSurfacesByZones = (bool)settings["dontSplitVerticalSurfacesByZones"];
@@ -106,7 +103,7 @@ namespace ZalroZa.Building.Architecture
         }
 
         /// <summary>
-        /// Writes the settings to the document in a transaction of its own.
+        /// Writes the settings to the document.
         /// </summary>
         public override void SaveInternal()
         {
@@ -134,30 +131,7 @@ namespace ZalroZa.Building.Architecture
                 { "selectedFamiliesToExist", SerializeSelectedFamilies() }
             };
 
-            var document = _CloudDocument.RevitDocument;
-            var entity = new Entity(GetSettingsSchema());
-            entity.Set(SettingsFieldName, settings.ToString(Formatting.None));
-
-            using (var transaction = new Transaction(document, "Save energy analysis settings"))
-            {
-                transaction.Start();
-                ElementsGetter.GetProjectInfoCloudElement(document).Element.SetEntity(entity);
-                transaction.Commit();
-            }
-        }
-
-        private static Schema GetSettingsSchema()
-        {
-            var schema = Schema.Lookup(SettingsSchemaGuid);
-            if (schema != null)
-            {
-                return schema;
-            }
-
-            var builder = new SchemaBuilder(SettingsSchemaGuid);
-            builder.SetSchemaName("ZalroZaEnergyAnalysisSettings");
-            builder.AddSimpleField(SettingsFieldName, typeof(string));
-            return builder.Finish();
+            Storage.Write(_CloudDocument.RevitDocument, settings.ToString(Formatting.None), "Save energy analysis settings");
         }
 
         /// <summary>
