@@ -728,6 +728,7 @@ namespace Autodesk.Revit.DB
     public enum WallKind
     {
         Curtain = 0,
+        Basic = 1,
     }
 
     public class WallType : HostObjAttributes
