@@ -209,7 +209,7 @@ namespace Autodesk.Revit.DB
 
     public class DesignOption : Element
     {
-        public static ElementId GetActiveDesignOptionId(Document document) => default;
+        public static ElementId GetActiveDesignOptionId(Document document) => ElementId.InvalidElementId;
 
         public bool IsPrimary { get; set; }
     }
@@ -436,6 +436,14 @@ namespace Autodesk.Revit.DB
         }
 
         public BuiltInParameter BuiltInParameter { get; set; } = BuiltInParameter.INVALID;
+
+        public bool VariesAcrossGroups { get; private set; }
+
+        public ICollection<ElementId> SetAllowVaryBetweenGroups(Document document, bool allowVaryBetweenGroups)
+        {
+            VariesAcrossGroups = allowVaryBetweenGroups;
+            return new List<ElementId>();
+        }
     }
 
     public class LevelType : ElementType
@@ -500,7 +508,9 @@ namespace Autodesk.Revit.DB
 
     public class ParameterElement : Element
     {
-        public InternalDefinition GetDefinition() => default;
+        internal InternalDefinition Definition { get; set; }
+
+        public InternalDefinition GetDefinition() => Definition;
     }
 
     public class Phase : Element
@@ -528,7 +538,7 @@ namespace Autodesk.Revit.DB
 
     public class PlanTopology : APIObject
     {
-        public PlanCircuitSet Circuits { get; set; }
+        public PlanCircuitSet Circuits { get; set; } = new PlanCircuitSet();
     }
 
     public class ProjectInfo : Element
@@ -543,7 +553,7 @@ namespace Autodesk.Revit.DB
 
         public ProjectPosition GetProjectPosition(XYZ point) => ProjectPosition;
 
-        public Transform GetTotalTransform() => TotalTransform;
+        public Transform GetTotalTransform() => new Transform(TotalTransform);
     }
 
     public class ProjectPosition
@@ -583,7 +593,7 @@ namespace Autodesk.Revit.DB
 
         public Document GetLinkDocument() => LinkDocument;
 
-        public Transform GetTotalTransform() => TotalTransform;
+        public Transform GetTotalTransform() => new Transform(TotalTransform);
     }
 
     public class RevitLinkType : ElementType

@@ -1,7 +1,8 @@
 // Stand-in for the Revit UI selection API (the host program, which is not to be had here):
-// nobody picks here, so each pick comes back empty.
+// nobody picks here, so each pick ends as when the user presses Esc.
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.Exceptions;
 
 namespace Autodesk.Revit.UI.Selection
 {
@@ -29,12 +30,12 @@ namespace Autodesk.Revit.UI.Selection
 
     public class Selection
     {
-        public Reference PickObject(ObjectType objectType) => null;
+        public Reference PickObject(ObjectType objectType) => throw new OperationCanceledException();
 
-        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => null;
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => throw new OperationCanceledException();
 
-        public IList<Reference> PickObjects(ObjectType objectType) => new List<Reference>();
+        public IList<Reference> PickObjects(ObjectType objectType) => throw new OperationCanceledException();
 
-        public XYZ PickPoint(ObjectSnapTypes snapSettings) => null;
+        public XYZ PickPoint(ObjectSnapTypes snapSettings) => throw new OperationCanceledException();
     }
 }

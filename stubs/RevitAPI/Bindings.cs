@@ -54,11 +54,20 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
+    /// The element of a shared parameter that the document binds, with its definition as bound.
+    /// </summary>
+    public class SharedParameterElement : ParameterElement
+    {
+        public static SharedParameterElement Lookup(Document document, Guid guidValue) => document.ParameterBindings.LookupShared(guidValue);
+    }
+
+    /// <summary>
     /// The document's parameter bindings, by definition; the group each went into is kept too.
     /// </summary>
     public class BindingMap : IEnumerable<KeyValuePair<Definition, Binding>>
     {
         private readonly Dictionary<Definition, (Binding Binding, ForgeTypeId Group)> _Bindings = new Dictionary<Definition, (Binding, ForgeTypeId)>();
+        private readonly Dictionary<Guid, SharedParameterElement> _SharedParameters = new Dictionary<Guid, SharedParameterElement>();
 
         public int Size => _Bindings.Count;
 
@@ -78,8 +87,15 @@ namespace Autodesk.Revit.DB
             }
 
             _Bindings[key] = (item, groupTypeId);
+            if (key is ExternalDefinition shared)
+            {
+                _SharedParameters[shared.GUID] = new SharedParameterElement { Definition = new InternalDefinition(key.Name) };
+            }
+
             return true;
         }
+
+        internal SharedParameterElement LookupShared(Guid guid) => _SharedParameters.TryGetValue(guid, out var element) ? element : null;
 
         public bool ReInsert(Definition key, Binding item, ForgeTypeId groupTypeId)
         {

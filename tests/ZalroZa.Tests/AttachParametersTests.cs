@@ -25,7 +25,7 @@ namespace ZalroZa.Tests
         }
 
         [Fact]
-        public void ParametersBindAsInstanceOrTypeOnceAndTheUserFileIsPutBack()
+        public void ParametersBindByTheirOwnKindOnceAndTheUserFileIsPutBack()
         {
             var document = new Document();
             var uiApp = AddInTestEnvironment.Open(document);
@@ -42,12 +42,17 @@ namespace ZalroZa.Tests
             Assert.Equal(2, document.ParameterBindings.Size);
             var instance = Assert.IsType<InstanceBinding>(document.ParameterBindings.get_Item(outerSpace.Definition));
             Assert.Equal(new[] { "OST_MEPSpaces", "OST_Rooms" }, instance.Categories.Select(c => c.Name));
-            var type = Assert.IsType<TypeBinding>(document.ParameterBindings.get_Item(undergroundZone.Definition));
-            Assert.Equal("OST_Areas", type.Categories.Single().Name);
+            var areas = Assert.IsType<InstanceBinding>(document.ParameterBindings.get_Item(undergroundZone.Definition));
+            Assert.Equal("OST_Areas", areas.Categories.Single().Name);
             Assert.Equal(GroupTypeId.IdentityData, document.ParameterBindings.GetGroup(outerSpace.Definition));
+            Assert.True(SharedParameterElement.Lookup(document, outerSpace.Definition.GUID).GetDefinition().VariesAcrossGroups);
+            Assert.False(SharedParameterElement.Lookup(document, undergroundZone.Definition.GUID).GetDefinition().VariesAcrossGroups);
 
             var room = document.Add(new Autodesk.Revit.DB.Architecture.Room { Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Rooms) });
             Assert.NotNull(room.LookupParameter("HCP_ENERGY_ANALYSIS_OUTER_SPACE"));
+            var area = document.Add(new Area { Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Areas) });
+            area.LookupParameter("HCP_UNDERGROUND_ZONE_NUMBER").Set(2);
+            Assert.Equal(2, new ZalroZa.DB.CloudElement(area, null).GetParameter(CloudParameters.HCP_UNDERGROUND_ZONE_NUMBER).Value.AsInt);
         }
 
         [Fact]

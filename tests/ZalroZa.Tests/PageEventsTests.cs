@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using Autodesk.Revit.DB;
@@ -111,8 +112,11 @@ namespace ZalroZa.Tests
             Assert.Single(TaskDialog.Shown);
         }
 
-        [Fact]
-        public async Task ArchitectureArchiveIsUploadedToTheServiceOfTheSettings()
+        /// <summary>
+        /// Points the settings at a listener on this machine, answering each request with the
+        /// status, and gives the archive to upload; the shipped settings are put back after.
+        /// </summary>
+        private async Task WithService(HttpStatusCode status, Func<string, Task<(HttpListenerRequest Request, string Body)>, Task> test)
         {
             var port = new Random().Next(20000, 40000);
             var settingsFile = Path.Combine(AddInTestEnvironment.OutputDirectory, "Files", "Settings.json");
@@ -126,23 +130,19 @@ namespace ZalroZa.Tests
             using var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
+            var served = Task.Run(async () =>
+            {
+                var context = await listener.GetContextAsync();
+                var body = new StreamReader(context.Request.InputStream, Encoding.Latin1).ReadToEnd();
+                context.Response.StatusCode = (int)status;
+                context.Response.Close();
+                return (context.Request, body);
+            });
             try
             {
                 File.WriteAllText(settingsFile, $"{{ \"region\": \"RU\", \"serviceUrl\": \"http://127.0.0.1:{port}/\" }}");
                 AddInTestEnvironment.Open(_Document);
-
-                var upload = DataExporter.ExportArchitectureData(archive, "42", "session-1");
-                var context = await listener.GetContextAsync();
-                var body = new StreamReader(context.Request.InputStream, Encoding.Latin1).ReadToEnd();
-                context.Response.StatusCode = 200;
-                context.Response.Close();
-                await upload;
-
-                Assert.Equal("POST", context.Request.HttpMethod);
-                Assert.Equal("/kp/42/architecture", context.Request.Url.AbsolutePath);
-                Assert.Equal("session-1", context.Request.Cookies["PHPSESSID"]?.Value);
-                Assert.Contains(Path.GetFileName(archive), body);
-                Assert.Contains("walls.json", body);
+                await test(archive, served);
             }
             finally
             {
@@ -151,5 +151,29 @@ namespace ZalroZa.Tests
                 AddInTestEnvironment.Open(_Document);
             }
         }
+
+        [Fact]
+        public Task ArchitectureArchiveHasBeenUploadedToTheServiceOfTheSettingsWhenTheCallReturns() =>
+            WithService(HttpStatusCode.OK, async (archive, served) =>
+            {
+                var upload = DataExporter.ExportArchitectureData(archive, "42", "session-1");
+                Assert.True(upload.IsCompletedSuccessfully);
+
+                var (request, body) = await served;
+                Assert.Equal("POST", request.HttpMethod);
+                Assert.Equal("/kp/42/architecture", request.Url.AbsolutePath);
+                Assert.Equal("session-1", request.Cookies["PHPSESSID"]?.Value);
+                Assert.Contains(Path.GetFileName(archive), body);
+                Assert.Contains("walls.json", body);
+            });
+
+        [Fact]
+        public Task RefusedUploadsAndMissingArchivesThrowToTheirCallers() =>
+            WithService(HttpStatusCode.InternalServerError, async (archive, served) =>
+            {
+                Assert.Throws<FileNotFoundException>(() => DataExporter.ExportModelData(archive + ".missing", "42"));
+                Assert.Throws<HttpRequestException>(() => DataExporter.ExportModelData(archive, "42"));
+                Assert.Equal("/kp/42/model", (await served).Request.Url.AbsolutePath);
+            });
     }
 }

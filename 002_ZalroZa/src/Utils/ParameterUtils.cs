@@ -8,10 +8,11 @@ namespace ZalroZa.Utils
     public static class ParameterUtils
     {
         /// <summary>
-        /// Binds the shared parameter to the categories of the active document, as an instance or a
-        /// type parameter. A parameter that is already bound is left as it is.
+        /// Binds the shared parameter to the categories of the active document, as the instance or
+        /// type parameter that it is, with values that may vary between group instances or not. A
+        /// parameter that is already bound is left as it is.
         /// </summary>
-        public static void BindSharedParameterToCategory(UIApplication uiApp, List<BuiltInCategory> categories, DictCloudParameter parameter, bool isInstance)
+        public static void BindSharedParameterToCategory(UIApplication uiApp, List<BuiltInCategory> categories, DictCloudParameter parameter, bool allowVaryBetweenGroups)
         {
             var document = uiApp.ActiveUIDocument.Document;
             if (document.ParameterBindings.Contains(parameter.Definition))
@@ -25,12 +26,17 @@ namespace ZalroZa.Utils
                 categorySet.Insert(document.Settings.Categories.get_Item(category));
             }
 
-            Binding binding = isInstance ? uiApp.Application.Create.NewInstanceBinding(categorySet) : uiApp.Application.Create.NewTypeBinding(categorySet);
+            Binding binding = parameter.IsInstanceParam ? uiApp.Application.Create.NewInstanceBinding(categorySet) : uiApp.Application.Create.NewTypeBinding(categorySet);
 
             using (var transaction = new Transaction(document, "Bind " + parameter.Name))
             {
                 transaction.Start();
                 document.ParameterBindings.Insert(parameter.Definition, binding, parameter.Group);
+                // A new binding keeps its values aligned between group instances.
+                if (allowVaryBetweenGroups)
+                {
+                    SharedParameterElement.Lookup(document, parameter.Definition.GUID).GetDefinition().SetAllowVaryBetweenGroups(document, true);
+                }
                 transaction.Commit();
             }
         }

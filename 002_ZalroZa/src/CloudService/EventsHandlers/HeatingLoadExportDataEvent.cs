@@ -31,8 +31,8 @@ namespace ZalroZa.CloudService.EventsHandlers
             {
                 ProgressBar.Instance.Start(Messages.HeatingLoadDataExport);
 
-                // This archive is not created here; it must already exist from an earlier step.
-                var zippedFile = Path.Combine(RuntimeSettings.GetExecutingDirectory(), "Files/Tmp/ArchitectureData.zip");
+                // This archive is not created here; "Collect model" must already have written it.
+                var zippedFile = Path.Combine(RuntimeSettings.GetExecutingDirectory(), "Files/Tmp/Architecture.zip");
 
                 DataExporter.ExportModelData(zippedFile, (string)data["kpId"]);
                 ProgressBar.Instance.Stop();

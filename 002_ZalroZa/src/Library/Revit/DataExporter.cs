@@ -14,22 +14,25 @@ namespace ZalroZa.Library.Revit
     public static class DataExporter
     {
         /// <summary>
-        /// Posts the architecture archive for the project card, in the user's web session.
+        /// Posts the architecture archive for the project card, in the user's web session. The
+        /// upload has ended when the task is returned: its caller awaits it on Revit's thread, which
+        /// it blocks.
         /// </summary>
         public static Task ExportArchitectureData(string archivePath, string kpId, string phpSessionId)
         {
-            return Upload($"kp/{kpId}/architecture", archivePath, kpId, phpSessionId);
+            Upload($"kp/{kpId}/architecture", archivePath, kpId, phpSessionId);
+            return Task.CompletedTask;
         }
 
         /// <summary>
-        /// Posts the model data archive for the project card.
+        /// Posts the model data archive for the project card; throws when it fails.
         /// </summary>
-        public static Task ExportModelData(string zipPath, string kpId)
+        public static void ExportModelData(string zipPath, string kpId)
         {
-            return Upload($"kp/{kpId}/model", zipPath, kpId, null);
+            Upload($"kp/{kpId}/model", zipPath, kpId, null);
         }
 
-        private static async Task Upload(string path, string archivePath, string kpId, string phpSessionId)
+        private static void Upload(string path, string archivePath, string kpId, string phpSessionId)
         {
             var url = RuntimeSettings.Current.ServiceURL;
             url.Path = path;
@@ -48,7 +51,7 @@ namespace ZalroZa.Library.Revit
                 content.Add(new StreamContent(archive), "file", Path.GetFileName(archivePath));
 
                 Log.Information("Uploading {Archive} to {Url}", archivePath, url.ToString());
-                var response = await client.PostAsync(url.ToString(), content).ConfigureAwait(false);
+                var response = client.Send(new HttpRequestMessage(HttpMethod.Post, url.ToString()) { Content = content });
                 response.EnsureSuccessStatusCode();
             }
         }

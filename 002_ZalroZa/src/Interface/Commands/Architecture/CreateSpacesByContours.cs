@@ -7,7 +7,7 @@ using ZalroZa.DB;
 namespace ZalroZa.Interface.Commands.Architecture
 {
     [Transaction(TransactionMode.Manual)]
-    internal class CreateSpacesByContours : ZalroZaExternalCommandBase
+    public class CreateSpacesByContours : ZalroZaExternalCommandBase
     {
         /// <summary>
         /// Wait blocks the Revit thread until spaces are created from contours; a failure surfaces

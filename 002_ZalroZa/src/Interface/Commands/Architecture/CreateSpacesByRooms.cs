@@ -7,7 +7,7 @@ using ZalroZa.DB;
 namespace ZalroZa.Interface.Commands.Architecture
 {
     [Transaction(TransactionMode.Manual)]
-    internal class CreateSpacesByRooms : ZalroZaExternalCommandBase
+    public class CreateSpacesByRooms : ZalroZaExternalCommandBase
     {
         /// <summary>
         /// Wait blocks the Revit thread until spaces are created from rooms; a failure surfaces as
