@@ -113,7 +113,7 @@ namespace ZalroZa.Tests
         }
 
         /// <summary>
-        /// Points the settings at a listener on this machine, answering each request with the
+        /// Points the settings at a listener on this machine, answering the first request with the
         /// status, and gives the archive to upload; the shipped settings are put back after.
         /// </summary>
         private async Task WithService(HttpStatusCode status, Func<string, Task<(HttpListenerRequest Request, string Body)>, Task> test)
