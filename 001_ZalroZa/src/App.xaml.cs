@@ -73,9 +73,10 @@ namespace ZalroZa
             }
             catch (Exception ex)
             {
-                // Startup failures are only logged; with nothing shown, the process may keep
-                // running without any window.
+                // Startup failures are logged and the application shuts down, so the process
+                // does not keep running without any window.
                 Log.Fatal(ex, "Application startup failed");
+                Shutdown();
             }
         }
 
