@@ -59,7 +59,7 @@ namespace ZalroZa
                     Content = _Browser,
                     Owner = owner,
                     Title = targetFrameName,
-                    Name = targetFrameName
+                    Name = ToWindowName(targetFrameName)
                 };
 
                 // EnsureHandle creates the native window now, without showing it, because CEF
@@ -152,6 +152,32 @@ namespace ZalroZa
                     });
                 }
             }
+        }
+
+        private static string ToWindowName(string frameName)
+        {
+            if (string.IsNullOrEmpty(frameName))
+            {
+                return frameName;
+            }
+
+            var chars = frameName.ToCharArray();
+            for (int i = 0; i < chars.Length; i++)
+            {
+                if (!char.IsLetterOrDigit(chars[i]) && chars[i] != '_')
+                {
+                    chars[i] = '_';
+                }
+            }
+
+            var name = new string(chars);
+            if (name[0] != '_' && (!char.IsLetter(name[0]) ||
+                char.GetUnicodeCategory(name[0]) == System.Globalization.UnicodeCategory.ModifierLetter))
+            {
+                name = "_" + name;
+            }
+
+            return name;
         }
 
         private void Browser_KeyPressed(object sender, System.Windows.Input.KeyEventArgs e)
