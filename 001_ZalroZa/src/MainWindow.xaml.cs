@@ -178,15 +178,25 @@ namespace ZalroZa
         }
 
         private string _RunJavaScriptAfterLoad = null;
+        private bool _ReloadedForMissingContext = false;
         private void Browser_LoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
         {
             if (!e.IsLoading)
             {
-                // A finished load without a usable main-frame V8 context is reloaded. It can keep
-                // reloading for as long as the context never appears.
+                // A finished load without a usable main-frame V8 context is reloaded once. It is
+                // not reloaded again until a load finishes with the context available or another
+                // address is navigated to.
                 if (!this.Browser.CanExecuteJavascriptInMainFrame)
                 {
-                    Browser.Reload();
+                    if (!_ReloadedForMissingContext)
+                    {
+                        _ReloadedForMissingContext = true;
+                        Browser.Reload();
+                    }
+                }
+                else
+                {
+                    _ReloadedForMissingContext = false;
                 }
 
                 if (Browser.CanExecuteJavascriptInMainFrame)
@@ -278,6 +288,7 @@ namespace ZalroZa
         public void Navigate(string URL, string? runJavaScriptAfterPageLoad = default)
         {
             Log.Debug("GET {Url}. JavascriptAfterLoad: {HasJavaScriptAfterLoad}", URL, runJavaScriptAfterPageLoad != null);
+            _ReloadedForMissingContext = false;
             Browser.Address = URL;
             this._RunJavaScriptAfterLoad = runJavaScriptAfterPageLoad;
         }
