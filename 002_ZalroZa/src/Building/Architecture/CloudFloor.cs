@@ -121,8 +121,7 @@ internal class CloudFloor
             Level level = null;
             try
             {
-                // The constructor that takes a linked element never sets _LinkedElement, so this
-                // throws and the catch returns null.
+                // If _LinkedElement is null, this throws and the catch returns null.
                 level = _LinkedElement.Element as Level;
             }
             catch
@@ -153,6 +152,7 @@ internal class CloudFloor
         _Elevation = architecture.CloudDocument.GetLevelElevation(linkedElement.Element as Level);
         _Name = linkedElement.Element.Name;
         LinkedElement = linkedElement;
+        _LinkedElement = linkedElement;
         try
         {
             // If the parameter is missing, the exception is swallowed and IsSpaceFloor stays
