@@ -232,9 +232,9 @@ namespace ZalroZa.Building.Architecture
                 {
                     foreach (Face face in solid.Faces)
                     {
-                        // Only faces whose normal at UV (0,0) is not exactly vertical are kept, so
-                        // faces with a normal Z of exactly ±1 are skipped.
-                        if (Math.Abs(face.ComputeNormal(new UV(0, 0)).Z) < 1)
+                        // Only faces whose normal at UV (0,0) is vertical are kept, so faces with
+                        // a normal Z other than ±1 are skipped.
+                        if (Math.Abs(Math.Abs(face.ComputeNormal(new UV(0, 0)).Z) - 1) < 0.00000001)
                         {
                             // Faces are grouped by the Z of their point at UV (0,0). Elevations
                             // within 1e-8 of an existing key join that group rather than adding a
