@@ -17,11 +17,12 @@ namespace ZalroZa.Building.Architecture
         protected CloudSegment _Segment;
 
         /// <summary>
-        /// This overload leaves Name, Id, _LinkedElement and _Segment unset, so LinkedElement,
-        /// Element, StartPoint and EndPoint fail on such instances.
+        /// This overload leaves Id unset; _Segment is left for the derived class to set.
         /// </summary>
         public CloudRoomBorderElement(CloudElement linkedElement, CloudArchitecture architecture) : base(architecture)
         {
+            _LinkedElement = linkedElement;
+            Name = linkedElement.Name;
         }
 
         public CloudRoomBorderElement(int id, CloudElement linkedBorderElement, CloudSegment segment, CloudArchitecture architecture) : base(architecture)
@@ -93,6 +94,12 @@ namespace ZalroZa.Building.Architecture
                 _Transform = _Transform.Multiply(_Architecture.MoveTransform);
             }
 
+            if (_Curve != null)
+            {
+                _Segment = new CloudSegment(new Vector(_DocTransform.OfPoint(_Transform.OfPoint(_Curve.GetEndPoint(0)))),
+                                            new Vector(_DocTransform.OfPoint(_Transform.OfPoint(_Curve.GetEndPoint(1)))));
+            }
+
             _DemolitionPhaseGUID = linkedElement.GetDemolishedPhaseGuid();
         }
 
@@ -130,7 +137,7 @@ namespace ZalroZa.Building.Architecture
                 var endPoint1 = _DocTransform.OfPoint(_Transform.OfPoint(_Curve.GetEndPoint(1)));
                 pointsJArr.Add(new Vector(endPoint1).ToJsonObject());
             }
-            else
+            else if (_Curve != null)
             {
                 var points = _Curve.Tessellate();
 
