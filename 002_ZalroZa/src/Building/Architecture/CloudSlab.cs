@@ -440,13 +440,14 @@ namespace ZalroZa.Building.Architecture
                 Vector centerPoint = null;
                 var loopsJsonArray = new JArray();
                 var normal = topSlabFace.Normal;
+                var worldNormal = normal != null ? _DocTransform.OfVector(_Transform.OfVector(normal)).Normalize() : null;
                 // Faces that are not horizontal are rotated flat about their centre so the
                 // contours lie in a plane of constant Z.
-                if (normal != null && Math.Abs(normal.Z) < 0.99999999)
+                if (worldNormal != null && Math.Abs(worldNormal.Z) < 0.99999999)
                     try
                     {
-                        var rotationAxis = normal.CrossProduct(XYZ.BasisZ).Normalize();
-                        var angle = normal.AngleTo(XYZ.BasisZ);
+                        var rotationAxis = worldNormal.CrossProduct(XYZ.BasisZ).Normalize();
+                        var angle = worldNormal.AngleTo(XYZ.BasisZ);
                         centerPoint = new Vector(_Transform.OfPoint(topSlabFace.Center));
                         // The segment's direction is the rotation axis, exported as "axis" so the
                         // flattening can be reversed.
