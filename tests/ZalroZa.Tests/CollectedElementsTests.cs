@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using ZalroZa.Building.Architecture;
 using ZalroZa.DB;
+using ZalroZa.Library;
 using ZalroZa.Utils;
 
 namespace ZalroZa.Tests
@@ -194,6 +195,26 @@ namespace ZalroZa.Tests
 
             var wallType = Assert.Single(Written("wallTypes"));
             Assert.Equal((model.WallType.UniqueId, 0.25), ((string)wallType["guid"], Math.Round((double)wallType["thickness"], 3)));
+        }
+
+        /// <summary>
+        /// Space creation takes walls as border elements made from their segments, with limits
+        /// read from the wall's level and geometry; curtain walls take the settings' width.
+        /// </summary>
+        [Fact]
+        public void AWallMadeFromItsSegmentForSpaceCreationReadsItsLimits()
+        {
+            var model = Project();
+            var wall = WallFromGroundToSecond(model);
+            var architecture = Architecture(model);
+            var element = architecture.CloudDocument.GetElement(wall);
+            var segment = new CloudSegment(new Vector(XYZ.Zero), new Vector(AtMetres(5, 0, 0)));
+
+            var border = new CloudWall(wall.Id.IntegerValue, element, segment, architecture);
+
+            Assert.Equal((0.0, 6.4, 0.25), (Math.Round(border.BottomElevation * Foot, 3), Math.Round(border.TopElevation * Foot, 3), Math.Round(border.Thickness * Foot, 3)));
+            model.WallType.Kind = WallKind.Curtain;
+            Assert.Equal(architecture.Settings.DefaultCurtainWidth, new CloudWall(wall.Id.IntegerValue, element, segment, architecture).Thickness);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace ZalroZa.Building.Architecture
             _Transform = new(linkedElement.ElementTransform);
             _Architecture = architecture;
             // An element with no level is shifted by the architecture move transform. In the Wall
-            // branch below, a missing level lookup applies the same shift.
+            // branch below, a set level id that resolves to no Level applies the same shift.
             if (linkedElement.Element.LevelId == ElementId.InvalidElementId)
             {
                 _Transform = _Transform.Multiply(_Architecture.MoveTransform);
@@ -291,9 +291,9 @@ namespace ZalroZa.Building.Architecture
                 // Offset of the wall bottom above the matched floor, in feet.
                 _BaseOffset = areaBottomElevation - secondClosestFloor.Elevation;
 
-                // The offset is added on top of the absolute bottom Z. For example, with bottom Z
-                // 10 and floor 8, the offset is 2 and _BottomElevation becomes 12.
-                _BottomElevation = areaBottomElevation + _BaseOffset;
+                // The bottom is the absolute bottom Z. For example, with bottom Z 10 and floor 8,
+                // the offset is 2 and _BottomElevation stays 10.
+                _BottomElevation = areaBottomElevation;
                 _Height = height;
                 _TopElevation = _BottomElevation + _Height;
 
@@ -313,7 +313,7 @@ namespace ZalroZa.Building.Architecture
                 {
                     _LevelGUID = level.UniqueId + architecture.CloudDocument.GetDocId(linkedElement.Document);
                 }
-                else
+                else if (cwall.LevelId != ElementId.InvalidElementId)
                 {
                     _Transform = _Transform.Multiply(_Architecture.MoveTransform);
                 }
@@ -1828,6 +1828,9 @@ namespace ZalroZa.Building.Architecture
         /// </summary>
         public CloudWall(int id, CloudElement linkedWallElement, CloudSegment segment, CloudArchitecture architecture) : base(id, linkedWallElement, segment, architecture)
         {
+            _LinkedElement = linkedWallElement;
+            _Architecture = architecture;
+            _WallType = _Wall?.WallType;
             SetBorderElementLimits();
         }
 
