@@ -29,7 +29,7 @@ namespace ZalroZa.Building.Architecture
             Name = name;
             UValue = uValue;
             Thickness = thickness;
-            Kind = "Basic";
+            Kind = kind;
             Guid = guid;
         }
 
