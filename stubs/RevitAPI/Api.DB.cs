@@ -60,6 +60,7 @@ namespace Autodesk.Revit.DB
     public enum BuiltInParameter
     {
         INVALID = -1,
+        ACTUAL_MAX_RIDGE_HEIGHT_PARAM = -1001705,
         CEILING_HEIGHTABOVELEVEL_PARAM = -1002300,
         FAMILY_BASE_LEVEL_OFFSET_PARAM = -1008999,
         FAMILY_HEIGHT_PARAM = -1008998,

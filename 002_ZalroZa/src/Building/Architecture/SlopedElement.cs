@@ -120,7 +120,7 @@ namespace ZalroZa.Building.Architecture
 
                     // Types are cached by their full name, including the width. Each distinct
                     // thickness is duplicated only once per export, and the cache entry is added
-                    // after the transaction whether or not it committed.
+                    // after the transaction only when it committed.
                     if (_Architecture.ExistingSlabTypes.ContainsKey(slabTypeName))
                     {
                         hostObjAttributes = _Architecture.ExistingSlabTypes[slabTypeName];
@@ -188,11 +188,12 @@ namespace ZalroZa.Building.Architecture
                             catch (Exception)
                             {
                                 transaction.RollBack();
+                                hostObjAttributes = null;
                             }
 
                         }
 
-                        _Architecture.ExistingSlabTypes.Add(slabTypeName, hostObjAttributes);
+                        if (hostObjAttributes != null) _Architecture.ExistingSlabTypes.Add(slabTypeName, hostObjAttributes);
                     }
 
                     _TypeGUID = hostObjAttributes.UniqueId;
@@ -291,7 +292,7 @@ namespace ZalroZa.Building.Architecture
 
             _Color = GetElementColor(structure);
 
-            Parameter ridgeParam = linkedElement.Element.get_Parameter(BuiltInParameter.ROOF_EAVE_HEIGHT);
+            Parameter ridgeParam = linkedElement.Element.get_Parameter(BuiltInParameter.ACTUAL_MAX_RIDGE_HEIGHT_PARAM);
             if (ridgeParam != null) { _RidgeHeight = ridgeParam.AsDouble(); }
         }
 
