@@ -286,6 +286,8 @@ namespace ZalroZa.Building.Architecture
                 catch (Exception e)
                 {
                     tx.RollBack();
+                    ProgressBar.Instance.Stop();
+                    throw;
                 }
             }
             ProgressBar.Instance.Stop();
@@ -385,6 +387,8 @@ namespace ZalroZa.Building.Architecture
                 catch (Exception e)
                 {
                     tx.RollBack();
+                    ProgressBar.Instance.Stop();
+                    throw;
                 }
             }
             ProgressBar.Instance.Stop();
@@ -432,6 +436,8 @@ namespace ZalroZa.Building.Architecture
                 catch
                 {
                     tx.RollBack();
+                    ProgressBar.Instance.Stop();
+                    throw;
                 }
             }
             ProgressBar.Instance.Stop();
@@ -907,6 +913,7 @@ namespace ZalroZa.Building.Architecture
         {
             using (SubTransaction tx = new SubTransaction(_Document.RevitDocument))
             {
+                int createdBefore = _CreatedSpaces.Count;
                 try
                 {
                     tx.Start();
@@ -922,6 +929,8 @@ namespace ZalroZa.Building.Architecture
                 catch (Exception e)
                 {
                     tx.RollBack();
+                    // The level's spaces are gone, so they are no longer counted as created.
+                    _CreatedSpaces.RemoveRange(createdBefore, _CreatedSpaces.Count - createdBefore);
                 }
             }
         }
