@@ -1,6 +1,7 @@
 // Stand-in for the classic Clipper 6 library (ClipperLib), which is not served here; the real
 // clipping is handed on to Clipper2 (Clipper64, PolyTree64, Clipper.Area, Clipper.PointInPolygon).
-// This file: boolean operations on integer polygons, polygon area and point-in-polygon.
+// This file: boolean operations on integer polygons, polygon area and orientation, point-in-polygon
+// and the contours of a result tree.
 using System;
 using System.Collections.Generic;
 using C2 = Clipper2Lib;
@@ -115,6 +116,12 @@ namespace ClipperLib
         public static double Area(List<IntPoint> poly)
         {
             return C2.Clipper.Area(ToPath64(poly));
+        }
+
+        /// <summary>True for a path of positive (or zero) area, as Clipper 6 gives it.</summary>
+        public static bool Orientation(List<IntPoint> poly)
+        {
+            return Area(poly) >= 0;
         }
 
         /// <summary>Clipper 6 result: 0 outside, +1 inside, -1 on the boundary.</summary>

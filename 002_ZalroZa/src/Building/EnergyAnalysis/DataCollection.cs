@@ -38,7 +38,7 @@ namespace ZalroZa.Building.EnergyAnalysis
         #region Properties
         private Document _Doc = null;
         private Dictionary<gbXMLSurfaceType, AnalysisOtherSideTypes> WhatsOnOtherSide = new Dictionary<gbXMLSurfaceType, AnalysisOtherSideTypes>();
-        private Regex ElementIdRegex = new Regex("\\[.*\\]", RegexOptions.RightToLeft);
+        private Regex ElementIdRegex = new Regex("\\[[^\\[\\]]*\\]", RegexOptions.RightToLeft);
         #endregion
 
         #region Public
@@ -427,9 +427,9 @@ namespace ZalroZa.Building.EnergyAnalysis
             double area = 0;
             foreach (List<IntPoint> nGon in nGons)
             {
-                area += CalcNGonArea(nGon);
+                area += Clipper.Orientation(nGon) ? CalcNGonArea(nGon) : -CalcNGonArea(nGon);
             }
-            return area;
+            return Math.Abs(area);
         }
 
         private double CalcNGonArea(List<ClipperLib.IntPoint> nGon)
@@ -444,8 +444,8 @@ namespace ZalroZa.Building.EnergyAnalysis
             }
 
             // Shoelace formula with the closing edge from the last vertex back to the first added
-            // outside the loop. Loops are summed as absolute values, so inner loops add area
-            // rather than subtract it.
+            // outside the loop. Each loop's area is returned as an absolute value; the caller
+            // signs it by the loop's orientation, so inner loops subtract area.
             return 0.5 * Math.Abs(a + nGon[nGon.Count - 1].X * nGon[0].Y - (b + nGon[0].X * nGon[nGon.Count - 1].Y));
         }
 
