@@ -33,7 +33,14 @@ namespace ZalroZa.Tests
         {
             public List<JObject> Messages { get; } = new List<JObject>();
 
-            public void SendCallbackMessage(string message) => Messages.Add(JObject.Parse(message));
+            /// <summary>What the page sends back when a message reaches it.</summary>
+            public Action<JObject> Answer { get; set; } = message => { };
+
+            public void SendCallbackMessage(string message)
+            {
+                Messages.Add(JObject.Parse(message));
+                Answer(Messages.Last());
+            }
         }
 
         private readonly RecordingClient _Client = new RecordingClient();
@@ -92,6 +99,23 @@ namespace ZalroZa.Tests
 
             Send("EVT_BROWSER_IS_READY");
             Assert.Throws<Exception>(() => _Revit.RaiseIdling(_UIApp));
+        }
+
+        [Fact]
+        public void AMessageArrivingWhileAnEventIsHandledIsHandledOnTheNextIdling()
+        {
+            Browser.Instance.Open("http://localhost:8080/page");
+            _Client.Answer = message =>
+            {
+                if ((string)message["event"] == "EVT_NAVIGATE_BROWSER")
+                    Send("EVT_CLOSE_BROWSER");
+            };
+            Send("EVT_BROWSER_IS_READY");
+
+            _Revit.RaiseIdling(_UIApp);
+            _Revit.RaiseIdling(_UIApp);
+
+            Assert.Equal("EVT_SHUTDOWN", (string)_Client.Messages.Last()["event"]);
         }
 
         [Fact]

@@ -11,6 +11,7 @@ namespace ZalroZa.CloudService
         private bool _EventOccured = false;
         private Type _EventHandlerType;
         private object _EventData;
+        private readonly object _Lock = new object();
         public static EventHandler Instance
         {
             get
@@ -35,19 +36,27 @@ namespace ZalroZa.CloudService
 
         public void Application_OnIdling()
         {
-            if (_EventOccured)
+            Type eventHandlerType = null;
+            object eventData = null;
+            lock (_Lock)
+            {
+                if (_EventOccured)
+                {
+                    eventHandlerType = _EventHandlerType;
+                    eventData = _EventData;
+                    _EventOccured = false;
+                    _EventHandlerType = null;
+                    _EventData = null;
+                }
+            }
+            if (eventHandlerType != null)
             {
                 Serilog.Log.Information("Handling queued browser event on Idling. EventHandler: {EventHandler}. Data: {Data}",
-                    _EventHandlerType?.Name, _EventData?.ToString());
-                _EventOccured = false;
+                    eventHandlerType?.Name, eventData?.ToString());
 
-                IEvent handler = (IEvent)Activator.CreateInstance(_EventHandlerType);
+                IEvent handler = (IEvent)Activator.CreateInstance(eventHandlerType);
 
-                handler.Handle(_EventData);
-
-                _EventHandlerType = null;
-
-                _EventData = null;
+                handler.Handle(eventData);
 
             }
 
@@ -58,11 +67,14 @@ namespace ZalroZa.CloudService
 
             dynamic obj = Newtonsoft.Json.Linq.JObject.Parse(JSON);
 
-            _EventHandlerType = _Events[(Events)Enum.Parse(typeof(Events), (string)obj.@event)];
-            _EventData = obj.data;
-            _EventOccured = true;
-            Serilog.Log.Information("Queued browser event for Revit handling. Event: {EventName}. Handler: {Handler}. Data: {Data}",
-                (string)obj.@event, _EventHandlerType?.Name, _EventData?.ToString());
+            lock (_Lock)
+            {
+                _EventHandlerType = _Events[(Events)Enum.Parse(typeof(Events), (string)obj.@event)];
+                _EventData = obj.data;
+                _EventOccured = true;
+                Serilog.Log.Information("Queued browser event for Revit handling. Event: {EventName}. Handler: {Handler}. Data: {Data}",
+                    (string)obj.@event, _EventHandlerType?.Name, _EventData?.ToString());
+            }
         }
     }
 }
