@@ -84,6 +84,25 @@ namespace ZalroZa.Tests
             Assert.Contains(linkedInside, elements);
             Assert.DoesNotContain(elements, e => e is Wall wall && wall.BoundingBox.Min.X >= 50);
         }
+
+        [Fact]
+        public void ElementsOnLevelsOfDifferentBasesEachKeepTheirOwnPlacement()
+        {
+            var document = ProjectDocument();
+            var raised = Level.Create(document, 10);
+            raised.ProjectElevation = 12;
+            var plain = Level.Create(document, 0);
+            var onRaised = document.Add(new Floor { LevelId = raised.Id, Category = new Category(BuiltInCategory.OST_Floors) });
+            var onPlain = document.Add(new Floor { LevelId = plain.Id, Category = new Category(BuiltInCategory.OST_Floors) });
+            var withoutLevel = document.Add(new Floor { Category = new Category(BuiltInCategory.OST_Floors) });
+            AddInTestEnvironment.Open(document);
+
+            var elements = new CloudDocument(document).GetElements(BuiltInCategory.OST_Floors, "", false, false);
+
+            Assert.Equal(-2.0, elements.Single(e => e.Element == onRaised).ElementTransform.Origin.Z);
+            Assert.Equal(0.0, elements.Single(e => e.Element == onPlain).ElementTransform.Origin.Z);
+            Assert.Equal(0.0, elements.Single(e => e.Element == withoutLevel).ElementTransform.Origin.Z);
+        }
     }
 }
 

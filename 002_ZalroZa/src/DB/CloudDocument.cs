@@ -582,9 +582,9 @@ namespace ZalroZa.DB
             bool isOrigin = false;
             this.GetIsLevelBaseSurvey(level, out isOrigin);
 
-            // The same Transform reference that was passed in is reused, so its origin is changed
-            // in place. Any caller holding that transform sees the change.
-            Transform newTransform = documentTransform;
+            // A copy of the transform that was passed in is used, so its origin is changed
+            // without touching the caller's transform.
+            Transform newTransform = new Transform(documentTransform);
 
             //transform origin
             double levelElevattion = 0;
