@@ -132,6 +132,12 @@ namespace ZalroZa.Interface.Commands.EnergyAnalysis
             var fillRegion = _revitDocument.GetElement(new ElementId(updatedSettings.FillRegionId.Value)) as FilledRegion;
             Level topLevel = _revitDocument.GetElement(new ElementId(updatedSettings.TopLevelId.Value)) as Level;
             Level bottomLevel = _revitDocument.GetElement(new ElementId(updatedSettings.BottomLevelId.Value)) as Level;
+            if (fillRegion == null)
+            {
+                // The stored region no longer exists. Clearing the bounding box.
+                SaveSettings(projectInfo, string.Empty);
+                return;
+            }
 
             // Flatten the boundary loops into a single XYZ list
             var points = fillRegion.GetBoundaries().SelectMany(b => b).Select(c => c.GetEndPoint(0)).ToArray();
