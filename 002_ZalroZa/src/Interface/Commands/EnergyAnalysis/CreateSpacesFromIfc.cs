@@ -136,9 +136,9 @@ namespace ZalroZa.Interface.Commands.EnergyAnalysis
                             try
                             {
                                 // The stored IFC elevation was shifted by revitTransform.Origin.Z
-                                // for matching against level elevations; subtracting the shift
-                                // back gives the value passed to Level.Create.
-                                Level newLevel = Level.Create(document, elevUnits - revitTransform.Origin.Z);
+                                // for matching against level elevations; the same shifted value
+                                // is passed to Level.Create.
+                                Level newLevel = Level.Create(document, elevUnits);
                                 newLevel.Name = GetUniqueLevelName((string)floorProp.Value["name"], usedLevelNames);
 
                                 ViewPlan viewPlan = ViewPlan.Create(document, planViewType.Id, newLevel.Id);
