@@ -335,6 +335,9 @@ namespace Autodesk.Revit.DB
 
         public int NumberOfCurves() => _Curves.Count;
 
+        /// <summary>Open unless the last curve ends where the first one starts.</summary>
+        public bool IsOpen() => _Curves.Count == 0 || !_Curves[_Curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(_Curves[0].GetEndPoint(0));
+
         /// <summary>
         /// The plane of a planar loop: through its first point, normal from Newell's method.
         /// </summary>

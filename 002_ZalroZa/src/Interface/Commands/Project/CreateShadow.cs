@@ -116,23 +116,25 @@ namespace ZalroZa.Interface.Commands.Project
                     // outline rather than its footprint.
                     Face workFace = GetFaceOfSolid(wall, GeometryUtils.FacesType.SIDE_FACES, -1);
                     CurveLoop curveLoop = new CurveLoop();
+                    List<Curve> pending = new List<Curve>();
                     foreach (Edge wallEdge in wall.Edges)
                     {
                         try
                         {
                             // Edges that do not lie on the chosen face throw here and are skipped,
-                            // so the loop collects only curves that can follow that face. Append
-                            // also throws when a curve does not continue the chain, which skips
-                            // that edge as well.
-                            curveLoop.Append(wallEdge.AsCurveFollowingFace(workFace));
+                            // so the loop collects only curves that can follow that face. The
+                            // curves are then appended in chain order, whatever order the edges
+                            // come in.
+                            pending.Add(wallEdge.AsCurveFollowingFace(workFace));
                         }
                         catch
                         {
                             continue;
                         }
                     }
-                    // A new CurveLoop is never null here, so even an empty loop is added.
-                    if (curveLoop != null)
+                    AppendInChainOrder(curveLoop, pending);
+                    // Only non-empty closed loops are added.
+                    if (curveLoop != null && curveLoop.Count() > 0 && !curveLoop.IsOpen())
                     {
                         curveLoops.Add(curveLoop);
                     }
@@ -150,18 +152,20 @@ namespace ZalroZa.Interface.Commands.Project
                     // Horizontal hosts use their largest top face, giving a plan outline for each.
                     Face workFace = GetFaceOfSolid(element, GeometryUtils.FacesType.TOP_FACES, -1);
                     CurveLoop curveLoop = new CurveLoop();
+                    List<Curve> pending = new List<Curve>();
                     foreach (Edge element_edge in element.Edges)
                     {
                         try
                         {
-                            curveLoop.Append(element_edge.AsCurveFollowingFace(workFace));
+                            pending.Add(element_edge.AsCurveFollowingFace(workFace));
                         }
                         catch
                         {
                             continue;
                         }
                     }
-                    if (curveLoop != null)
+                    AppendInChainOrder(curveLoop, pending);
+                    if (curveLoop != null && curveLoop.Count() > 0 && !curveLoop.IsOpen())
                     {
                         curveLoops.Add(curveLoop);
                     }
@@ -182,6 +186,28 @@ namespace ZalroZa.Interface.Commands.Project
             // for example 0.75 for 45 seconds.
             double workingSpan = (DateTime.Now - start).TotalMinutes;
             MessageWindow.Info("Result", "Common solid created. Total time: " + workingSpan.ToString() + " m.", "");
+        }
+
+        private void AppendInChainOrder(CurveLoop curveLoop, List<Curve> pending)
+        {
+            bool appended = true;
+            while (pending.Count > 0 && appended)
+            {
+                appended = false;
+                foreach (Curve c in pending.ToList())
+                {
+                    try
+                    {
+                        curveLoop.Append(c);
+                        pending.Remove(c);
+                        appended = true;
+                    }
+                    catch
+                    {
+                        continue;
+                    }
+                }
+            }
         }
 
         private Face GetFaceOfSolid(Solid solid, GeometryUtils.FacesType facesType, int elementId)
