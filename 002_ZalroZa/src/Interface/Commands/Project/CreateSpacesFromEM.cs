@@ -176,12 +176,9 @@ namespace ZalroZa.Interface.Commands.Project
                                     {
                                         countLevelsCreated += 1;
                                         // Floor elevations in the JSON are shifted by
-                                        // levelTransform before the level is created. The lookup
-                                        // dictionaries are then keyed by level.Elevation, while
-                                        // the spaces look levels up by the unshifted floor
-                                        // elevation. The two keys therefore match only when
-                                        // levelTransform.Origin.Z is within elevationDelta of
-                                        // zero.
+                                        // levelTransform before the level is created. The
+                                        // elevation lookup is keyed by the unshifted floor
+                                        // elevation, which is what the spaces look levels up by.
                                         Level level = Level.Create(commandData.Application.ActiveUIDocument.Document, elevation - levelTransform.Origin.Z);
                                         // The running count is appended only to created levels, so
                                         // two floors with the same name still give distinct level
@@ -196,7 +193,7 @@ namespace ZalroZa.Interface.Commands.Project
                                         guidToSketchPlanesDictionary[levelGUID] = viewPlan.SketchPlane;
                                         guidToViewPlanDictionary[levelGUID] = viewPlan;
                                         guidToLevelDictionary[levelGUID] = level;
-                                        elevationToLevelsDictionary[level.Elevation] = level;
+                                        elevationToLevelsDictionary[elevation] = level;
                                         elevationToLevelsDictionaryNew[level.Elevation] = level;
                                     }
                                     else
@@ -368,8 +365,8 @@ namespace ZalroZa.Interface.Commands.Project
 
                     countSpacesCreated = 0;
                     // All spaces share one transaction. Any exception outside the inner try
-                    // blocks, such as an unknown floorGuid, rolls back every space, yet the count
-                    // still reports the spaces placed before it.
+                    // blocks, such as an unknown floorGuid, rolls back every space, and the count
+                    // is reset to zero.
                     using (Transaction tr = new Transaction(commandData.Application.ActiveUIDocument.Document, "Creating spaces."))
                     {
                         try
@@ -498,6 +495,7 @@ namespace ZalroZa.Interface.Commands.Project
                         {
                             ProgressBar.Instance.Stop();
                             tr.RollBack();
+                            countSpacesCreated = 0;
                         }
                     }
                 }
