@@ -77,9 +77,6 @@ namespace ZalroZa.Interface.Commands.Project
 
                     // Create a new Group from the copied elements.
                     newGroup = document.Create.NewGroup(importedElements);
-                    // Giving the new type the source title makes the next run find it as the
-                    // existing type and replace it.
-                    newGroup.GroupType.Name = groupDoc.Title;
 
 
 
@@ -100,8 +97,13 @@ namespace ZalroZa.Interface.Commands.Project
                         document.Delete(existingGroupType.Id);
                     }
 
+                    // Giving the new type the source title makes the next run find it as the
+                    // existing type and replace it.
+                    newGroup.GroupType.Name = groupDoc.Title;
+
                     // Delete the elements that were copied in from the source document.
                     // We only need the GroupType to place instances.
+                    GroupType newGroupType = newGroup.GroupType;
                     document.Delete(importedElements);
                     // Deleting the copied elements leaves the group type and its definition, which
                     // is all the placement loop needs.
@@ -125,7 +127,7 @@ namespace ZalroZa.Interface.Commands.Project
                             Autodesk.Revit.UI.Selection.ObjectSnapTypes snapTypes = 0;
                             snapTypes = 0;
                             XYZ placementPoint = revit.Application.ActiveUIDocument.Selection.PickPoint(snapTypes);
-                            document.Create.PlaceGroup(placementPoint, newGroup.GroupType);
+                            document.Create.PlaceGroup(placementPoint, newGroupType);
                         }
                     }
                     catch { }
