@@ -88,7 +88,7 @@ namespace ZalroZa.Interface.Forms {
             // The selection is rebuilt from scratch from the ticked rows.
             _SavedSettings.SelectedLevels.Clear();
             foreach (LevelCheckBoxObject obj in CheckListBox.Items) {
-                if (obj.IsChecked == true) {
+                if (obj.IsChecked == true && !_SavedSettings.SelectedLevels.ContainsKey(obj.Elevation)) {
                     _SavedSettings.SelectedLevels.Add(obj.Elevation, obj.Name);
                 }
             }
