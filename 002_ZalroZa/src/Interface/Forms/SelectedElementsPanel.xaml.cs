@@ -126,7 +126,18 @@ public partial class SelectedElementsPanel
             objectType = ObjectType.Element;
         }
 
-        List<Reference> elementReferences = _Document.Selection.PickObjects(objectType).ToList();
+        if (objectType == ObjectType.Nothing)
+            return;
+
+        List<Reference> elementReferences;
+        try
+        {
+            elementReferences = _Document.Selection.PickObjects(objectType).ToList();
+        }
+        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+        {
+            return;
+        }
         foreach (Reference tmp in elementReferences)
         {
             int elementId;
@@ -149,8 +160,8 @@ public partial class SelectedElementsPanel
             elementData.Name = tmp.Value.Name + " [" + tmp.Value.Id + "]";
             elementData.UniqueId = tmp.Key;
 
-            // Entries whose label already appears in the list are skipped.
-            if (ElementsCollection.All(x => x.Name != elementData.Name))
+            // Entries whose unique id already appears in the list are skipped.
+            if (ElementsCollection.All(x => x.UniqueId != elementData.UniqueId))
                 ElementsCollection.Add(elementData);
         }
     }
