@@ -137,7 +137,7 @@ namespace ZalroZa.Interface.Forms.ViewModels
 			// Preselect first and last levels
             if (Levels.Count >= 2)
             {
-                BottomLevel = Levels[0];
+                BottomLevel = Levels[1];
                 UpperLevel = Levels[Levels.Count - 1];
             }
         }
@@ -160,7 +160,7 @@ namespace ZalroZa.Interface.Forms.ViewModels
                 }
             }
 
-            if (!LevelNotSelected(UpperLevel) && !LevelNotSelected(BottomLevel) && _selectedRegionId <= 0)
+            if ((!LevelNotSelected(UpperLevel) || !LevelNotSelected(BottomLevel)) && _selectedRegionId <= 0)
             {
                 StatusMessage = Labels.BoundingBoxHoriziontalBoundNotSet;
                 IsSettingsValid = false;
