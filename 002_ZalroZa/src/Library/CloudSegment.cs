@@ -217,7 +217,7 @@ namespace ZalroZa.Library
 
             // Flip the other segment when it runs the other way, so its first point lies on this
             // segment's start side and the overlap cases below can rely on that order.
-            if (Direction.AngleTo(segment.Direction) > 1e-8)
+            if (Direction.DotProduct(segment.Direction) < 0)
             {
                 segment = segment.GetFlippedSegment();
             }
