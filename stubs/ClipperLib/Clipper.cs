@@ -138,6 +138,22 @@ namespace ClipperLib
             }
         }
 
+        /// <summary>Every non-empty contour of the tree, parents before their children.</summary>
+        public static List<List<IntPoint>> PolyTreeToPaths(PolyTree polytree)
+        {
+            var result = new List<List<IntPoint>>();
+            AddContours(polytree, result);
+            return result;
+        }
+
+        private static void AddContours(PolyNode node, List<List<IntPoint>> paths)
+        {
+            if (node.Contour.Count > 0)
+                paths.Add(node.Contour);
+            foreach (PolyNode child in node.Childs)
+                AddContours(child, paths);
+        }
+
         private C2.Clipper64 CreateClipper()
         {
             // A fresh Clipper64 for every Execute: the paths stay here, so further AddPath and

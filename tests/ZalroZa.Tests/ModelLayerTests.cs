@@ -76,5 +76,33 @@ namespace ZalroZa.Tests
             Assert.False(ring.IsPointInPolygon(new Vector(10, 10, 0)));
             Assert.False(ring.IsPointInPolygon(new Vector(30, 30, 0)));
         }
+
+        /// <summary>
+        /// A slab's outline from its top face: a 20 ft square with two 5 ft openings.
+        /// </summary>
+        [Fact]
+        public void SlabOpeningsAreCutFromItsOutline()
+        {
+            static EdgeArray Loop(double x, double y, double size)
+            {
+                var corners = new[] { new XYZ(x, y, 1), new XYZ(x + size, y, 1), new XYZ(x + size, y + size, 1), new XYZ(x, y + size, 1) };
+                var loop = new EdgeArray();
+                for (var i = 0; i < 4; i++)
+                {
+                    loop.Append(new Edge(Line.CreateBound(corners[i], corners[(i + 1) % 4])));
+                }
+                return loop;
+            }
+
+            var top = new PlanarFace { FaceNormal = XYZ.BasisZ, Origin = new XYZ(0, 0, 1), XVector = XYZ.BasisX, YVector = XYZ.BasisY, Area = 350 };
+            top.EdgeLoops.Append(Loop(0, 0, 20));
+            top.EdgeLoops.Append(Loop(2, 2, 5));
+            top.EdgeLoops.Append(Loop(12, 12, 5));
+            var solid = new Solid { Volume = 350, SurfaceArea = 350 };
+            solid.Faces.Append(top);
+            var slab = new Document().Add(new Floor { Category = new Category(BuiltInCategory.OST_Floors), Geometry = new GeometryElement(new GeometryObject[] { solid }) });
+
+            Assert.Equal(350, new FlatPolygon(new ZalroZa.DB.CloudElement(slab), ZalroZa.Utils.GeometryUtils.FacesType.TOP_FACES).GetRevitArea(), 0);
+        }
     }
 }

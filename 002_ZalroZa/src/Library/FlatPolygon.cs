@@ -259,9 +259,10 @@ namespace ZalroZa.Library
 
                     // The current tree is added again as subject on every level, so results from
                     // earlier levels carry forward.
-                    this.AddPathsToClipper(diffResultClipper, PolyType.ptSubject, polygonTree);
+                    var levelSubjectPaths = Clipper.PolyTreeToPaths(polygonTree);
+                    diffResultClipper.AddPaths(levelSubjectPaths, PolyType.ptSubject, true);
                     var currentLevelIntersectionClipper = new Clipper();
-                    this.AddPathsToClipper(currentLevelIntersectionClipper, PolyType.ptSubject, polygonTree);
+                    currentLevelIntersectionClipper.AddPaths(levelSubjectPaths, PolyType.ptSubject, true);
 
                     foreach (var polyNodeAtLevel in nestedLevelToPolyNodes.Value)
                     {
@@ -269,6 +270,7 @@ namespace ZalroZa.Library
                         currentLevelIntersectionClipper.AddPath(polyNodeAtLevel.PolyNode.Contour, PolyType.ptClip, true);
                         currentLevelIntersectionClipper.Execute(ClipType.ctIntersection, nodeLevelIntersectionResult);
                         currentLevelIntersectionClipper.Clear();
+                        currentLevelIntersectionClipper.AddPaths(levelSubjectPaths, PolyType.ptSubject, true);
                         // Nodes that do not overlap this outline are skipped, so each outline is
                         // handled only against its own nested contours.
                         if (nodeLevelIntersectionResult.ChildCount == 0)
