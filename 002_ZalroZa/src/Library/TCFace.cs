@@ -92,9 +92,10 @@ namespace ZalroZa.Library
             {
                 if (_Normal == null)
                 {
-                    // The normal is sampled at UV (0.5, 0.5), the parametric middle. On a curved
+                    // The normal is sampled at the middle of the face's UV bounding box. On a curved
                     // face that may differ from the normal at other points.
-                    _Normal = (RevitFace == null) ? TriangleFace.Normal : RevitFace.ComputeNormal(new UV(0.5f, 0.5f));
+                    BoundingBoxUV bb = (RevitFace == null) ? null : RevitFace.GetBoundingBox();
+                    _Normal = (RevitFace == null) ? TriangleFace.Normal : RevitFace.ComputeNormal(new UV((bb.Min.U + bb.Max.U) / 2, (bb.Min.V + bb.Max.V) / 2));
                 }
                 return _Normal;
             }
