@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using ZalroZa.Exceptions;
 using System;
+using System.Globalization;
 using System.Text;
 using ZalroZa.Library.Errors;
 using ZalroZa.Resources;
@@ -143,9 +144,9 @@ namespace ZalroZa.Parameters
         /// <returns>Копия параметра</returns>
         public virtual object Clone()
         {
-            // The clone always comes back as an instance parameter with a default value, whatever
-            // the source held.
-            return new CloudParameter(_Name, _ParameterType, _IsFormula, true);
+            // The clone keeps the instance/type kind and gets a fresh default value, as the
+            // clones of the derived parameters do.
+            return new CloudParameter(_Name, _ParameterType, _IsFormula, _IsInstanceParam);
         }
 
         /// <summary>
@@ -248,15 +249,14 @@ namespace ZalroZa.Parameters
                     switch (_Value.ValueType)
                     {
                         case CloudParameterValueTypes.INT:
-                            formula = _Value.AsInt.ToString();
+                            formula = _Value.AsInt.ToString(CultureInfo.InvariantCulture);
                             break;
                         case CloudParameterValueTypes.BOOL:
                             formula = _Value.AsBool ? "1" : "0";
                             break;
                         case CloudParameterValueTypes.DOUBLE:
-                            // Uses the current culture, so a decimal separator other than a dot
-                            // can end up in the formula text.
-                            formula = _Value.AsDouble.ToString();
+                            // Uses the invariant culture, so the decimal separator is always a dot.
+                            formula = _Value.AsDouble.ToString(CultureInfo.InvariantCulture);
                             break;
                         case CloudParameterValueTypes.TEXT:
                             formula = _Value.AsText;
@@ -403,7 +403,7 @@ namespace ZalroZa.Parameters
                 {
                     // Определение параметра найдено, инициализируем в семействе
                     CloudSharedParameters.Instance.SetCloudSPFFile();
-                    familyManager.AddParameter(_Definition, _Group, _IsInstanceParam);
+                    faParam = familyManager.AddParameter(_Definition, _Group, _IsInstanceParam);
                     CloudSharedParameters.Instance.SetUserSPFFile();
                 }
             }
@@ -412,8 +412,7 @@ namespace ZalroZa.Parameters
             // instance parameter is left unbound.
             if (!_IsInstanceParam)
             {
-                // When the parameter had to be added just above, faParam is still null at this
-                // point.
+                // When the parameter had to be added just above, faParam holds the new parameter.
                 AttachToFamilyParameter(familyManager, faParam);
             }
         }
