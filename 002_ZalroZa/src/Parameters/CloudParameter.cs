@@ -192,7 +192,7 @@ namespace ZalroZa.Parameters
                 {
                     // A failing constructor is swallowed so the plain CloudParameter fallback
                     // below still runs.
-                    parameterToAttach = new OSFCloudParameter(parameterData.Name, parameterData.Type, false);
+                    parameterToAttach = new OSFCloudParameter(parameterData.Name, parameterData.Type, parameterData.IsFormula);
                 }
                 catch { }
             }
