@@ -74,6 +74,9 @@ namespace ZalroZa.Utils
 			//правильно выбираем элементы только активной опции, и основной, если не открыт в опциях.
 			var activeOptId = DesignOption.GetActiveDesignOptionId(doc);
 			Log.Debug($"Active opt id {activeOptId}");
+			var activeSetId = (activeOptId.IntegerValue > 0)
+				? (doc.GetElement(activeOptId) as DesignOption)?.get_Parameter(BuiltInParameter.OPTION_SET_ID)?.AsElementId()
+				: null;
 			var elems = new List<Element>();
 			foreach (var elem in allElems)
 			{
@@ -93,7 +96,8 @@ namespace ZalroZa.Utils
 				}
 
 				//главный вариант
-				if (opt.IsPrimary)
+				if (opt.IsPrimary && (activeSetId == null || activeSetId.IntegerValue <= 0
+					|| opt.get_Parameter(BuiltInParameter.OPTION_SET_ID)?.AsElementId()?.IntegerValue != activeSetId.IntegerValue))
 				{
 					elems.Add(elem);
 				}
