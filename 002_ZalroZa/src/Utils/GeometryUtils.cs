@@ -40,7 +40,8 @@ namespace ZalroZa.Utils
             if (triangulation == null || triangulation.NumTriangles == 0)
             {
                 // резервный вариант — точка в середине параметрической области
-                return face.Evaluate(new UV(0.5, 0.5));
+                BoundingBoxUV bb = face.GetBoundingBox();
+                return face.Evaluate(new UV((bb.Min.U + bb.Max.U) / 2, (bb.Min.V + bb.Max.V) / 2));
             }
 
             double totalArea = 0.0;
@@ -129,8 +130,7 @@ namespace ZalroZa.Utils
 
             Location curveOrPoint = e.Location;
 
-            // A location that is neither a point nor a curve reaches the curve branch and depends
-            // on that cast.
+            // A location that is neither a point nor a curve leaves the result false.
             if (!(e.Location is null))
             {
                 if (!(curveOrPoint as LocationPoint is null))
@@ -138,7 +138,7 @@ namespace ZalroZa.Utils
                     p = (curveOrPoint as LocationPoint).Point;
                     result = true;
                 }
-                else
+                else if (curveOrPoint is LocationCurve)
                 {
                     // For a curve location, the start point (end index 0) is reported.
                     p = (curveOrPoint as LocationCurve).Curve.GetEndPoint(0);
@@ -1869,7 +1869,7 @@ namespace ZalroZa.Utils
 
             foreach (var dependentElementId in dependentElementIds)
             {
-                var dependentElement = element.Document.GetElement(dependentElementId) as FamilyInstance;
+                var dependentElement = element.Document.GetElement(dependentElementId);
 
                 Element hostELement = null;
 
@@ -2315,6 +2315,16 @@ namespace ZalroZa.Utils
             return bbox;
         }
 
+        private static BoundingBoxXYZ TransformBoundingBox(BoundingBoxXYZ box, Transform transform)
+        {
+            var corners = new List<XYZ>();
+            foreach (double x in new[] { box.Min.X, box.Max.X })
+                foreach (double y in new[] { box.Min.Y, box.Max.Y })
+                    foreach (double z in new[] { box.Min.Z, box.Max.Z })
+                        corners.Add(transform.OfPoint(new XYZ(x, y, z)));
+            return ComputeBoundingBoxXYZFromPoints(corners);
+        }
+
         /// <summary>
         /// geometry, computed, standard и их трансформации, притом не в центре координат
         /// </summary>
@@ -2332,13 +2342,12 @@ namespace ZalroZa.Utils
             var ge = element.Element.get_Geometry(opts);
             if (ge != null)
             {
-                // Each box is transformed only through its Min and Max corners. Under a rotation,
-                // the two corners no longer have to be the true minimum and maximum of the box.
+                // Each box is rebuilt from all eight transformed corners, so under a rotation it
+                // still holds the true minimum and maximum.
                 geometryBbox = ge.GetBoundingBox();
                 if (geometryBbox != null)
                 {
-                    geometryBbox.Min = transform.OfPoint(geometryBbox.Min);
-                    geometryBbox.Max = transform.OfPoint(geometryBbox.Max);
+                    geometryBbox = TransformBoundingBox(geometryBbox, transform);
                 }
             }
             // All three keys are always present, and their values may be null.
@@ -2348,8 +2357,7 @@ namespace ZalroZa.Utils
             BoundingBoxXYZ computedBbox = TryComputeBoundingBox(element.Element);
             if (computedBbox != null)
             {
-                computedBbox.Min = transform.OfPoint(computedBbox.Min);
-                computedBbox.Max = transform.OfPoint(computedBbox.Max);
+                computedBbox = TransformBoundingBox(computedBbox, transform);
             }
             result.Add("computed", computedBbox);
 
@@ -2362,8 +2370,7 @@ namespace ZalroZa.Utils
                 standardBbox = element.Element.get_BoundingBox(activeView);
                 if (standardBbox != null)
                 {
-                    standardBbox.Min = transform.OfPoint(standardBbox.Min);
-                    standardBbox.Max = transform.OfPoint(standardBbox.Max);
+                    standardBbox = TransformBoundingBox(standardBbox, transform);
                 }
             }
             catch { }
