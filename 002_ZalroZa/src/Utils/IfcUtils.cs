@@ -16,12 +16,12 @@ namespace ZalroZa.Utils
 	{
 		public static JObject GetJPlacement(IfcAxis2Placement3D placement)
 		{
-			// A null Axis or RefDirection here goes to GetJDirection, which reads its components.
+			// A missing Axis or RefDirection is written as IFC's default, global Z or global X.
 			var jPlacement = new JObject
 			{
 				["location"] = GetJPoint(placement.Location),
-				["axis"] = GetJDirection(placement.Axis),
-				["refDirection"] = GetJDirection(placement.RefDirection)
+				["axis"] = placement.Axis != null ? GetJDirection(placement.Axis) : new JObject { ["x"] = 0.0, ["y"] = 0.0, ["z"] = 1.0 },
+				["refDirection"] = placement.RefDirection != null ? GetJDirection(placement.RefDirection) : new JObject { ["x"] = 1.0, ["y"] = 0.0, ["z"] = 0.0 }
 			};
 
 			return jPlacement;
