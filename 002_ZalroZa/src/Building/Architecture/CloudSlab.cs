@@ -110,7 +110,7 @@ namespace ZalroZa.Building.Architecture
                         }
 
                         // Duplicating and editing a type changes the document, so it needs its own
-                        // transaction; on failure the rollback leaves slabType possibly null.
+                        // transaction; on failure slabType is null.
                         using (Transaction t = new Transaction(_Architecture.CloudDocument.RevitDocument, "New slab type."))
                         {
                             try
@@ -135,12 +135,12 @@ namespace ZalroZa.Building.Architecture
                             catch (Exception)
                             {
                                 t.RollBack();
+                                slabType = null;
                             }
                         }
 
-                        // Cached even if the transaction rolled back, so the same name is not
-                        // retried later.
-                        _Architecture.ExistingSlabTypes.Add(slabTypeName, slabType);
+                        // Cached only when the transaction committed.
+                        if (slabType != null) _Architecture.ExistingSlabTypes.Add(slabTypeName, slabType);
                     }
 
                     _TypeGUID = slabType.UniqueId;
