@@ -1,456 +1,697 @@
 using Autodesk.Revit.DB;
-using ZalroZa.Utils;
+using ZalroZa.Exceptions;
 using System;
+using System.Globalization;
 using System.Text;
-using ZalroZa.Logging;
+using ZalroZa.Library.Errors;
+using ZalroZa.Resources;
 
 namespace ZalroZa.Parameters
 {
-    /// <summary>
-    /// Plain input for building a parameter. Code HCP_NONE means the parameter is identified by
-    /// Name and Type alone.
-    /// </summary>
-    public class CloudParameterData
+    public class CloudParameter : ICloneable
     {
-        public string Name;
+        /// <summary>
+        /// Параметр в семействе
+        /// </summary>
+        protected FamilyParameter _FamilyParameter = null;
+        /// <summary>
+        /// Менеджер параметров семейства
+        /// </summary>
+        protected FamilyManager _FamilyManager = null;
+        /// <summary>
+        /// Параметр в Revit
+        /// </summary>
+        protected Parameter _Parameter = null;
+        /// <summary>
+        /// Имя параметра
+        /// </summary>
+        protected string _Name;
+        /// <summary>
+        /// Значение параметра
+        /// </summary>
+        protected CloudParameterValue _Value;
+        /// <summary>
+        /// Тип параметра
+        /// </summary>
+        protected CloudParameterTypes _ParameterType;
+        /// <summary>
+        /// Определение общего параметра
+        /// </summary>
+        protected Autodesk.Revit.DB.ExternalDefinition _Definition = null;
+        /// <summary>
+        /// Код параметра
+        /// </summary>
+        protected CloudParameters _Code;
+        /// <summary>
+        /// Группа параметров
+        /// </summary>
+        protected Autodesk.Revit.DB.ForgeTypeId _Group = GroupTypeId.Data;
+        /// <summary>
+        /// Экземпляр или тип параметра. True - экземпляр, False - тип
+        /// </summary>
+        protected bool _IsInstanceParam = true;
+        /// <summary>
+        /// Является ли числовым параметр формулой
+        /// </summary>
+        protected bool _IsFormula = false;
 
-        public CloudParameterTypes Type;
-
-        public string Value;
-
-        public CloudParameters Code;
-
-        public bool IsFormula;
-
-        public CloudParameterData(string name, CloudParameterTypes type, string value, bool isFormula, CloudParameters code = CloudParameters.HCP_NONE)
+        /// <summary>
+        /// Конструктор класса
+        /// </summary>
+        /// <param name="name">Имя параметра</param>
+        /// <param name="parameterType">Тип параметра</param>
+        /// <param name="isFormula">Параметр является формулой</param>
+        /// <param name="isInstanceParam">Параметр - экземпляр</param>
+        public CloudParameter(string name, CloudParameterTypes parameterType, bool isFormula,
+            bool isInstanceParam = true)
         {
-            this.Name = name;
-            this.Type = type;
-            this.Value = value;
-            this.IsFormula = isFormula;
-            this.Code = code;
-        }
-    }
-
-    public static class CloudParameterUtils
-    {
-        // returns internal dotnet parameter value type by cloud parameter type
-        public static CloudParameterValueTypes ValueTypeByParameterType(CloudParameterTypes parameterType)
-        {
-            switch (parameterType)
-            {
-                case CloudParameterTypes.length:
-                case CloudParameterTypes.flow:
-                case CloudParameterTypes.power:
-                case CloudParameterTypes.powerDensity:
-                case CloudParameterTypes.airFlowDensity:
-                case CloudParameterTypes.pressure:
-                case CloudParameterTypes.friction:
-                case CloudParameterTypes.voltage:
-                case CloudParameterTypes.temperature:
-                case CloudParameterTypes.angle:
-                case CloudParameterTypes.velocity:
-                case CloudParameterTypes.mass:
-                case CloudParameterTypes.@double:
-                    return CloudParameterValueTypes.DOUBLE;
-                case CloudParameterTypes.@int:
-                    return CloudParameterValueTypes.INT;
-                case CloudParameterTypes.@bool:
-                    return CloudParameterValueTypes.BOOL;
-                case CloudParameterTypes.text:
-                    return CloudParameterValueTypes.TEXT;
-                default:
-                    throw new Exception("Parameter type to value type conversion error.");
-            }
+            _Name = name;
+            _ParameterType = parameterType;
+            _IsFormula = isFormula;
+            // The value starts at the default for the value type that the parameter type maps to,
+            // and every typed Set afterwards must match that value type.
+            _Value = CloudParameterUtils.GetDefaultParameterValueByValueType(CloudParameterUtils.ValueTypeByParameterType(parameterType));
+            _IsInstanceParam = isInstanceParam;
         }
 
         /// <summary>
-        /// Fixed unit per physical type, used for values stored inside Revit. Int, bool, text and
-        /// plain double fall through to General.
+        /// Свойство - Имя параметра
         /// </summary>
-        public static ForgeTypeId RevitInternalUnitsByParameterType(CloudParameterTypes parameterType)
+        public string Name
         {
-            switch (parameterType)
-            {
-                case CloudParameterTypes.length:
-                    return UnitTypeId.Millimeters;
-                case CloudParameterTypes.flow:
-                    return UnitTypeId.CubicMetersPerHour;
-                case CloudParameterTypes.power:
-                    return UnitTypeId.Watts;
-                case CloudParameterTypes.powerDensity:
-                    return UnitTypeId.WattsPerSquareMeter;
-                case CloudParameterTypes.airFlowDensity:
-                    return UnitTypeId.LitersPerSecondSquareMeter;
-                case CloudParameterTypes.pressure:
-                    return UnitTypeId.Pascals;
-                case CloudParameterTypes.friction:
-                    return UnitTypeId.PascalsPerMeter;
-                case CloudParameterTypes.voltage:
-                    return UnitTypeId.Volts;
-                case CloudParameterTypes.temperature:
-                    return UnitTypeId.Celsius;
-                case CloudParameterTypes.angle:
-                    return UnitTypeId.DegreesMinutes;
-                case CloudParameterTypes.velocity:
-                    return UnitTypeId.MetersPerSecond;
-                case CloudParameterTypes.mass:
-                    return UnitTypeId.Kilograms;
-                default:
-                    return UnitTypeId.General;
-            }
+            get { return _Name; }
         }
 
         /// <summary>
-        /// The Element, Parameter and FamilyManager targets are independent. Each non-null one
-        /// receives the same created parameter.
+        /// Свойство - Значение
         /// </summary>
-        public static CloudParameter AttachParameter(string name, CloudParameterTypes type, string value, bool isFormula, CloudParameters code = CloudParameters.HCP_NONE, Element element = null, Parameter parameter = null, FamilyManager familyManager = null, FamilyParameter familyParameter = null)
+        public CloudParameterValue Value
         {
-            return AttachParameter(new CloudParameterData(name, type, value, isFormula, code), element, parameter, familyManager, familyParameter);
+            get { return _Value; }
         }
 
         /// <summary>
-        /// Dictionary-coded shortcut: the empty name and text type only matter if the code has no
-        /// dictionary entry.
+        /// Свойство - Тип параметра
         /// </summary>
-        public static CloudParameter AttachParameter(CloudParameters code, string value,
-            Element element = null, Parameter parameter = null, FamilyManager familyManager = null, FamilyParameter familyParameter = null)
+        public CloudParameterTypes ParameterType
         {
-            return AttachParameter(new CloudParameterData(
-                    "",
-                    CloudParameterTypes.text,
-                    value,
-                    false,
-                    code),
-                element,
-                parameter,
-                familyManager,
-                familyParameter
-            );
+            get { return _ParameterType; }
         }
 
-        public static CloudParameter AttachParameter(CloudParameterData parameterData, Element element = null, Parameter parameter = null, FamilyManager familyManager = null, FamilyParameter familyParameter = null)
+        /// <summary>
+        /// Свойство - Определение общего параметра
+        /// </summary>
+        public Autodesk.Revit.DB.ExternalDefinition Definition
         {
-            CloudParameter parameterToAttach = CreateParameter(parameterData);
-
-            if (element != null)
-            {
-                parameterToAttach.AttachToElement(element);
-            }
-            if (parameter != null)
-            {
-                parameterToAttach.AttachToParameter(parameter);
-            }
-            // A familyParameter given without a familyManager is ignored. With both, it attaches
-            // to that parameter instead of the manager.
-            if (familyManager != null && familyParameter != null)
-            {
-                parameterToAttach.AttachToFamilyParameter(familyManager, familyParameter);
-            }
-            else if (familyManager != null)
-            {
-                parameterToAttach.AttachToFamilyManager(familyManager);
-            }
-
-            return parameterToAttach;
+            get { return _Definition; }
         }
 
-
-        public static CloudParameter CreateParameter(string name, CloudParameterTypes type, string value, bool isFormula, CloudParameters code = CloudParameters.HCP_NONE)
+        /// <summary>
+        /// Свойство - ГРуппа параметров
+        /// </summary>
+        public Autodesk.Revit.DB.ForgeTypeId Group
         {
-            return CreateParameter(new CloudParameterData(name, type, value, isFormula, code));
+            get { return _Group; }
+        }
+
+        /// <summary>
+        /// Свойство - экземпляр или тип параметра?
+        /// </summary>
+        public bool IsInstanceParam
+        {
+            get { return _IsInstanceParam; }
+        }
+
+        /// <summary>
+        /// Свойство - код параметра
+        /// </summary>
+        public CloudParameters Code
+        {
+            get { return _Code; }
+        }
+
+        /// <summary>
+        /// Свойство - Является ли числовым параметр формулой
+        /// </summary>
+        public bool IsFormula
+        {
+            get { return _IsFormula; }
+        }
+
+        /// <summary>
+        /// Функция - клонирование параметра
+        /// </summary>
+        /// <returns>Копия параметра</returns>
+        public virtual object Clone()
+        {
+            // The clone keeps the instance/type kind and gets a fresh default value, as the
+            // clones of the derived parameters do.
+            return new CloudParameter(_Name, _ParameterType, _IsFormula, _IsInstanceParam);
+        }
+
+        /// <summary>
+        /// Функция - Перегрузка ToString()
+        /// </summary>
+        /// <returns>Имя параметра</returns>
+        public override string ToString()
+        {
+            return _Name;
+        }
+
+        /// <summary>
+        /// Функция - Получение внутренних единиц измерения Revit для типа параметра
+        /// </summary>
+        /// <returns></returns>
+        public Autodesk.Revit.DB.ForgeTypeId GetRevitType()
+        {
+            return CloudParameterUtils.RevitInternalUnitsByParameterType(_ParameterType);
+        }
+
+        /// <summary>
+        /// Функция - Конвертация значения параметра в другие единицы измерения
+        /// </summary>
+        /// <param name="requiredUnits">требуемые ед. измерения</param>
+        /// <returns>Значение, конвертированное в требуемые ед. измерения</returns>
+        public double ConvertValueTo(Autodesk.Revit.DB.ForgeTypeId requiredUnits)
+        {
+            if (_Value.ValueType != CloudParameterValueTypes.DOUBLE)
+                throw new System.Exception("Parameter value type is not double.");
+
+            // The stored double is taken to be in the unit that the parameter type maps to; for
+            // example, 3.0 stored for a length type converts from that unit into requiredUnits.
+            return UnitUtils.Convert(_Value.AsDouble, GetRevitType(), requiredUnits);
+        }
+
+        /// <summary>
+        /// Конвертация значения во внутренние единицы измерения Revit
+        /// </summary>
+        /// <returns></returns>
+        public double ConvertDoubleValueToRevitInternalValue()
+        {
+            if (_Value.ValueType != CloudParameterValueTypes.DOUBLE)
+                throw new System.Exception("Value type must be double.");
+
+            Autodesk.Revit.DB.ForgeTypeId revitType = CloudParameterUtils.RevitInternalUnitsByParameterType(_ParameterType);
+
+            // General-unit values are written unchanged, because there is nothing to convert for
+            // unitless numbers.
+            return revitType == UnitTypeId.General
+                ? _Value.AsDouble
+                : UnitUtils.ConvertToInternalUnits(_Value.AsDouble, revitType);
+        }
+
+        /// <summary>
+        /// Конвертация из единиц измерения Revit в Single актуальных в talrato
+        /// </summary>
+        /// <returns></returns>
+        public double ConvertRevitInternalValueToDoubleValue()
+        {
+            if (_Parameter==null)
+                throw new System.Exception("No parameter to convert value.");
+            return ConvertRevitInternalValueToDoubleValue(_Parameter);
+        }
+
+        /// <summary>
+        /// Конвертация из единиц измерения Revit в Single актуальных в talrato
+        /// </summary>
+        /// <returns></returns>
+        public double ConvertRevitInternalValueToDoubleValue(Autodesk.Revit.DB.Parameter parameter)
+        {
+            return ConvertRevitInternalValueToDoubleValue(parameter.AsDouble());
+        }
+
+        /// <summary>
+        /// Конвертация из единиц измерения Revit в Single актуальных в talrato
+        /// </summary>
+        /// <returns></returns>
+        public double ConvertRevitInternalValueToDoubleValue(double value)
+        {
+            Autodesk.Revit.DB.ForgeTypeId revitType = CloudParameterUtils.RevitInternalUnitsByParameterType(_ParameterType);
+            // Reverse of the conversion to internal units: a General value passes through
+            // unchanged and anything else leaves Revit internal units.
+            return revitType == UnitTypeId.General
+                ? value
+                : UnitUtils.ConvertFromInternalUnits(value, revitType);
+        }
+
+        /// <summary>
+        /// Задать значение параметра в семействе
+        /// </summary>
+        protected void UpdateRevitFamilyParameter()
+        {
+            if (_FamilyManager != null && _FamilyParameter != null)
+            {
+                // Formula parameters are written as a formula string, not as a value, and return
+                // before the plain Set calls below.
+                if (_IsFormula)
+                {
+                    string formula = "";
+                    switch (_Value.ValueType)
+                    {
+                        case CloudParameterValueTypes.INT:
+                            formula = _Value.AsInt.ToString(CultureInfo.InvariantCulture);
+                            break;
+                        case CloudParameterValueTypes.BOOL:
+                            formula = _Value.AsBool ? "1" : "0";
+                            break;
+                        case CloudParameterValueTypes.DOUBLE:
+                            // Uses the invariant culture, so the decimal separator is always a dot.
+                            formula = _Value.AsDouble.ToString(CultureInfo.InvariantCulture);
+                            break;
+                        case CloudParameterValueTypes.TEXT:
+                            formula = _Value.AsText;
+                            break;
+                    }
+
+                    if (_Value.ValueType == CloudParameterValueTypes.TEXT)
+                    {
+                        // Text and Yes/No values are wrapped in an if expression with the same
+                        // result in both branches; for example, "A" becomes if (1 = 1, "A", "A").
+                        formula = $"if (1 = 1, \"{_Value.AsText}\", \"{_Value.AsText}\")";
+                    }
+                    else if (_Value.ValueType == CloudParameterValueTypes.BOOL)
+                    {
+                        // A Yes/No formula is written as a comparison, 1 = 1 for true and 1 = 0
+                        // for false, instead of the 1 or 0 used for other types.
+                        formula = _Value.AsBool ? "if (1 = 1, 1 = 1, 1 = 1)" : "if (1 = 0, 1 = 0, 1 = 0)";
+                    }
+
+                    _FamilyManager.SetFormula(_FamilyParameter, formula);
+                    return;
+                }
+
+                switch (_Value.ValueType)
+                {
+                    case CloudParameterValueTypes.INT:
+                        _FamilyManager.Set(_FamilyParameter, _Value.AsInt);
+                        break;
+                    case CloudParameterValueTypes.BOOL:
+                        // Yes/No values are stored in Revit as integers, 1 or 0.
+                        _FamilyManager.Set(_FamilyParameter, _Value.AsBool ? 1 : 0);
+                        break;
+                    case CloudParameterValueTypes.DOUBLE:
+                        // Doubles are converted into Revit internal units before writing; storing
+                        // the raw value would mix up the units.
+                        _FamilyManager.Set(_FamilyParameter, ConvertDoubleValueToRevitInternalValue());
+                        break;
+                    case CloudParameterValueTypes.TEXT:
+                        _FamilyManager.Set(_FamilyParameter, _Value.AsText);
+                        break;
+                }
+            }
         }
         
-        public static CloudParameter CreateParameter(CloudParameters code, string value)
+
+        /// <summary>
+        /// Задать значение параметра
+        /// </summary>
+        protected void UpdateRevitParameter()
         {
-            return CreateParameter(new CloudParameterData(
-                    "",
-                    CloudParameterTypes.text,
-                    value,
-                    false,
-                    code)
-            );
+            if (_Parameter != null)
+            {
+                // A read-only parameter throws a known error; it is not skipped silently.
+                if (_Parameter.IsReadOnly)
+                {
+                    throw new KnownErrorException($"Parameter \"{_Name}\" is readonly.", "");
+                }
+
+                switch (_Value.ValueType)
+                {
+                    case CloudParameterValueTypes.INT:
+                        _Parameter.Set(_Value.AsInt);
+                        break;
+                    case CloudParameterValueTypes.BOOL:
+                        _Parameter.Set(_Value.AsBool ? 1 : 0);
+                        break;
+                    case CloudParameterValueTypes.DOUBLE:
+                        _Parameter.Set(ConvertDoubleValueToRevitInternalValue());
+                        break;
+                    case CloudParameterValueTypes.TEXT:
+                        _Parameter.Set(_Value.AsText);
+                        break;
+                }
+            }
         }
 
         /// <summary>
-        /// Resolution order is: dictionary entry by code, then an OSFCloudParameter by name and
-        /// type, then a plain CloudParameter. The last flag records whether a code was supplied.
+        /// Привязать параметр к менеджеру параметров семейства
         /// </summary>
-        public static CloudParameter CreateParameter(CloudParameterData parameterData)
+        /// <param name="familyManager">Менеджер параметров для семейства</param>
+        public void AttachToFamilyManager(Autodesk.Revit.DB.FamilyManager familyManager)
         {
-            CloudParameter parameterToAttach = null;
+            FamilyParameter faParam = null;
 
-            if (parameterData.Code != CloudParameters.HCP_NONE)
+            if(_Definition != null)
             {
-                parameterToAttach = CloudParametersDictionary.Instance[parameterData.Code];
+                // Looks up by shared definition first, then by name, so a family parameter that
+                // shares the name but not the definition still gets picked up.
+                faParam = familyManager.get_Parameter(_Definition);
             }
 
-            if (parameterToAttach == null)
+            if(faParam == null)
             {
-                try
-                {
-                    // A failing constructor is swallowed so the plain CloudParameter fallback
-                    // below still runs.
-                    parameterToAttach = new OSFCloudParameter(parameterData.Name, parameterData.Type, parameterData.IsFormula);
-                }
-                catch { }
+                faParam = familyManager.get_Parameter(_Name);
             }
-
-            if (parameterToAttach == null)
+            
+            if (faParam == null)
             {
-                if (parameterData.Code == CloudParameters.HCP_NONE)
+                // Параметр в семействе не существует
+                // Посмотреть его определение
+                if (_Definition == null)
                 {
-                    parameterToAttach = new CloudParameter(parameterData.Name, parameterData.Type, parameterData.IsFormula, false);
+                    throw new System.Exception(string.Format("No parameter definition for parameter \"{0}\".", _Name));
                 }
                 else
                 {
-                    parameterToAttach = new CloudParameter(parameterData.Name, parameterData.Type, parameterData.IsFormula, true);
+                    // Определение параметра найдено, инициализируем в семействе
+                    CloudSharedParameters.Instance.SetCloudSPFFile();
+                    faParam = familyManager.AddParameter(_Definition, _Group, _IsInstanceParam);
+                    CloudSharedParameters.Instance.SetUserSPFFile();
                 }
             }
 
-            // The value kind comes from the resolved parameter's own type, not parameterData.Type,
-            // because a dictionary entry may define a different type.
-            switch (ValueTypeByParameterType(parameterToAttach.ParameterType))
+            AttachToFamilyParameter(familyManager, faParam);
+        }
+
+        /// <summary>
+        /// Добавить параметр в семейство, если он не был добавлен и работать с семейством как с проектом
+        /// </summary>
+        /// <param name="familyManager">Менеджер параметров для семейства</param>
+        public void AttachParameterIfNotExist(Autodesk.Revit.DB.FamilyManager familyManager)
+        {
+            FamilyParameter faParam = null;
+
+            if (_Definition != null)
+            {
+                faParam = familyManager.get_Parameter(_Definition);
+            }
+
+            if (faParam == null)
+            {
+                faParam = familyManager.get_Parameter(_Name);
+            }
+
+            if (faParam == null)
+            {
+                // Параметр в семействе не существует
+                // Посмотреть его определение
+                if (_Definition == null)
+                {
+                    throw new System.Exception(string.Format("No parameter definition for parameter \"{0}\".", _Name));
+                }
+                else
+                {
+                    // Определение параметра найдено, инициализируем в семействе
+                    CloudSharedParameters.Instance.SetCloudSPFFile();
+                    faParam = familyManager.AddParameter(_Definition, _Group, _IsInstanceParam);
+                    CloudSharedParameters.Instance.SetUserSPFFile();
+                }
+            }
+
+            // Only type parameters get a value written here; a parameter newly added as an
+            // instance parameter is left unbound.
+            if (!_IsInstanceParam)
+            {
+                // When the parameter had to be added just above, faParam holds the new parameter.
+                AttachToFamilyParameter(familyManager, faParam);
+            }
+        }
+
+        /// <summary>
+        /// Привязать параметр к менеджеру параметров семейства
+        /// </summary>
+        /// <param name="familyManager">Менеджер параметров для семейства</param>
+        /// <param name="familyParameter">Параметр семейства</param>
+        public void AttachToFamilyParameter(FamilyManager familyManager, FamilyParameter familyParameter)
+        {
+            _FamilyManager = familyManager;
+            _FamilyParameter = familyParameter;
+
+            UpdateRevitFamilyParameter();
+        }
+
+        /// <summary>
+        /// Привязать параметр к элементу Revit
+        /// </summary>
+        /// <param name="parameter">Параметр</param>
+        public void AttachToParameter(Autodesk.Revit.DB.Parameter parameter)
+        {
+            // The parameter is stored before the formula check, so a rejected formula parameter
+            // still stays attached.
+            _Parameter = parameter;
+
+            if (_IsFormula)
+            {
+                throw new System.Exception("Can not attach formula parameter to element.");
+            }
+
+            UpdateRevitParameter();
+        }
+
+        /// <summary>
+        /// Найти параметр в элементе по имени и определению по общему параметру
+        /// </summary>
+        /// <param name="element">Элемент, в котором искать</param>
+        /// <returns>Найденный параметр или ошибка/исключение</returns>
+        public Autodesk.Revit.DB.Parameter FindParameterInElement(Autodesk.Revit.DB.Element element)
+        {
+            Autodesk.Revit.DB.Parameter oParam = null;
+
+            // получим оригинальный тип элемента
+            if (_IsInstanceParam)
+            {
+                if (_Definition != null)
+                {
+                    oParam = element.get_Parameter(_Definition);
+                }
+
+                // еще раз, но по имени
+                if(oParam == null)
+                {
+                    oParam = element.LookupParameter(_Name);
+                }
+            }
+            else
+            {
+                // Type parameters are read from the element type; an element with no type gives a
+                // null oType, which throws below.
+                ElementType oType = element.Document.GetElement(element.GetTypeId()) as ElementType;
+
+                if (_Definition != null)
+                {
+                    oParam = oType.get_Parameter(_Definition);
+                }
+
+                // еще раз по имени
+                if(oParam == null)
+                {
+                    oParam = oType.LookupParameter(_Name);
+                }
+            }            
+
+            if (oParam == null)
+            {
+                // Only thrown after both the definition lookup and the name lookup fail.
+                throw new Exceptions.ParameterNotFoundException(string.Format(ZalroZa.Resources.KnownErrors.ParameterDoesntExistInElement, _Name, element.Id.IntegerValue));
+            }
+            
+            return oParam;
+        }
+
+        /// <summary>
+        /// Привязать параметр к параметру на выбранном элементе
+        /// </summary>
+        /// <param name="element">Элемент</param>
+        public void AttachToElement(Autodesk.Revit.DB.Element element)
+        {
+            AttachToParameter(FindParameterInElement(element));
+        }
+
+        /// <summary>
+        /// Подключить существующий параметр Revit к параметру. Сработает только если параметр уже привязан к элементу
+        /// </summary>
+        /// <param name="parameter">Параметр Revit</param>
+        public void ConnectToParameter(Autodesk.Revit.DB.Parameter parameter)
+        {
+            // Reads in the opposite direction to AttachToParameter: the value is filled from Revit
+            // and nothing is written back.
+            _Parameter = parameter;
+            switch (_Value.ValueType)
             {
                 case CloudParameterValueTypes.INT:
-                    // int.Parse throws on empty, null or non-numeric text.
-                    parameterToAttach.Set(int.Parse(parameterData.Value));
+                    // An empty Revit parameter reads as 0, 0.0 or an empty string. The Yes/No case
+                    // does not check HasValue, so an unset parameter reads as false.
+                    int intValue = _Parameter.HasValue ? _Parameter.AsInteger() : 0;
+                    _Value.Set(intValue);
                     break;
                 case CloudParameterValueTypes.BOOL:
-                    // "1" or "true" in any case gives true, and any other text gives false. Value
-                    // must not be null here, or ToLower throws.
-                    parameterToAttach.Set(parameterData.Value == "1" || parameterData.Value.ToLower() == "true");
+                    _Value.Set(_Parameter.AsInteger() == 0 ? false : true);
                     break;
                 case CloudParameterValueTypes.DOUBLE:
-                    parameterToAttach.Set(ScalarValueUtils.ConvertToDouble(parameterData.Value));
+                    double douValue = _Parameter.HasValue ? ConvertRevitInternalValueToDoubleValue() : 0.0;
+                    // Writes through the Value property, which returns the same object as the
+                    // field.
+                    Value.Set(douValue);
                     break;
                 case CloudParameterValueTypes.TEXT:
-                    parameterToAttach.Set(parameterData.Value);
+                    string strValue = _Parameter.HasValue ? _Parameter.AsString() : String.Empty;
+                    _Value.Set(strValue);
                     break;
             }
-            return parameterToAttach;
         }
 
         /// <summary>
-        /// Zero-like default for each kind: 0.0, 0, false or "".
+        /// Подключить существующий параметр в элементе Revit к параметру
         /// </summary>
-        public static CloudParameterValue GetDefaultParameterValueByValueType(CloudParameterValueTypes valueType)
+        /// <param name="element">Элемент Revit</param>
+        public void ConnectToElement(Autodesk.Revit.DB.Element element)
         {
-            switch (valueType)
-            {
-                case CloudParameterValueTypes.DOUBLE:
-                    return new CloudParameterValue(0.0);
-                case CloudParameterValueTypes.INT:
-                    return new CloudParameterValue(0);
-                case CloudParameterValueTypes.BOOL:
-                    return new CloudParameterValue(false);
-                case CloudParameterValueTypes.TEXT:
-                    return new CloudParameterValue("");
-                default:
-                    throw new Exception("Can not create default parameter value by value type.");
-            }
-        }
-    }
-
-    /// <summary>
-    /// Tagged value: the last setter called fixes ValueType. Reading it as any other kind throws.
-    /// </summary>
-    public class CloudParameterValue
-    {
-        protected CloudParameterValueTypes _ValueType;
-        public CloudParameterValueTypes ValueType
-        {
-            get { return _ValueType; }
+            Autodesk.Revit.DB.Parameter param = FindParameterInElement(element);
+            ConnectToParameter(param);
         }
 
         /// <summary>
-        /// INT and BOOL share this field, so switching between them reuses the stored number.
+        /// Задать значение параметра-объекта CloudParameterValue
         /// </summary>
-        protected int _AsInt;
-        public int AsInt
-        {
-            get
-            {
-                if (ValueType != CloudParameterValueTypes.INT)
-                {
-                    throw new Exception("Can not get parameter value as integer.");
-                }
-                return _AsInt;
-            }
-            set
-            {
-                _ValueType = CloudParameterValueTypes.INT;
-                _AsInt = value;
-            }
-        }
-
-        public CloudParameterValue(int value)
-        {
-            AsInt = value;
-        }
-        public void Set(int value)
-        {
-            AsInt = value;
-        }
-
-        public bool AsBool
-        {
-            get
-            {
-                if (ValueType != CloudParameterValueTypes.BOOL)
-                {
-                    throw new Exception("Can not get parameter value as bool.");
-                }
-                // Any non-zero stored number reads as true.
-                return _AsInt != 0;
-            }
-            set
-            {
-                _ValueType = CloudParameterValueTypes.BOOL;
-                // A bool is stored as 1 or 0. Example: Set(true) leaves _AsInt at 1.
-                _AsInt = value ? 1 : 0;
-            }
-        }
-
-        public CloudParameterValue(bool value)
-        {
-            AsBool = value;
-        }
-
-        public void Set(bool value)
-        {
-            AsBool = value;
-        }
-
-        protected double _AsDouble;
-        public double AsDouble
-        {
-            get
-            {
-                if (ValueType != CloudParameterValueTypes.DOUBLE)
-                {
-                    throw new Exception("Can not get parameter value as double.");
-                }
-                return _AsDouble;
-            }
-            set
-            {
-                _ValueType = CloudParameterValueTypes.DOUBLE;
-                _AsDouble = value;
-            }
-        }
-
-        public CloudParameterValue(double value)
-        {
-            AsDouble = value;
-        }
-
-        public void Set(double value)
-        {
-            AsDouble = value;
-        }
-
-        protected string _AsText = "";
-        public string AsText
-        {
-            get
-            {
-                if (ValueType != CloudParameterValueTypes.TEXT)
-                {
-                    throw new Exception("Can not get parameter value as text.");
-                }
-                // A null assigned through the setter reads back as "", so callers never get null.
-                if (_AsText == null)
-                {
-                    return "";
-                }
-                return _AsText;
-            }
-            set
-            {
-                _ValueType = CloudParameterValueTypes.TEXT;
-                _AsText = value;
-            }
-        }
-
-        public CloudParameterValue(string value)
-        {
-            AsText = value;
-        }
-        public void Set(string value)
-        {
-            AsText = value;
-        }
-
-
-        /// <summary>
-        /// Copies both the kind and the value, replacing whatever kind this instance held.
-        /// </summary>
+        /// <param name="value">Значение</param>
         public void Set(CloudParameterValue value)
         {
-            switch (value.ValueType)
+            if (value == null)
             {
-                case CloudParameterValueTypes.INT:
-                    AsInt = value.AsInt;
-                    break;
-                case CloudParameterValueTypes.DOUBLE:
-                    AsDouble = value.AsDouble;
-                    break;
-                case CloudParameterValueTypes.TEXT:
-                    AsText = value.AsText;
-                    break;
-                case CloudParameterValueTypes.BOOL:
-                    AsBool = value.AsBool;
-                    break;
+                throw new System.Exception("Parameter value can not be null.");
             }
+
+            // A value of a different type is rejected, because the write below switches on the
+            // value type and would otherwise write the wrong kind of data.
+            if (value.ValueType != _Value.ValueType)
+            {
+                throw new System.Exception("Value type does not match with parameter value type.");
+            }
+
+            // The caller's object is stored by reference, so later changes the caller makes to it
+            // also change this parameter's value.
+            _Value = value;
+
+            // Writes to both the family and the element; each call does nothing when its target is
+            // not attached.
+            UpdateRevitFamilyParameter();
+            UpdateRevitParameter();
         }
 
-        public void SetRevitParameterValue(Autodesk.Revit.DB.Parameter param)
-        {
-            switch (ValueType)
-            {
-                case CloudParameterValueTypes.INT:
-                    param.Set(_AsInt);
-                    break;
-                case CloudParameterValueTypes.DOUBLE:
-                    param.Set(_AsDouble);
-                    break;
-                case CloudParameterValueTypes.TEXT:
-                    param.Set(_AsText);
-                    break;
-                case CloudParameterValueTypes.BOOL:
-                    // Revit receives a bool as the integer 0 or 1.
-                    param.Set(_AsInt);
-                    break;
-            }
-        }
-    }
-
-    public class DictCloudParameter : OSFCloudParameter
-    {
         /// <summary>
-        /// The display name is the resource string keyed by the code's enum name. The value starts
-        /// at the default for the type's value kind.
+        /// Задать значение параметра Double
         /// </summary>
-        public DictCloudParameter(
-            CloudParameters code,
-            CloudParameterTypes parameterType,
-            ForgeTypeId group,
-            bool isInstanceParam,
-            bool isFormula = false)
-            : base(global::ZalroZa.Resources.Parameters.ResourceManager.GetString(code.ToString()), parameterType, isFormula)
+        /// <param name="value">Значение</param>
+        public void Set(double value, Autodesk.Revit.DB.ForgeTypeId unitTypeId = null)
         {
-            _Code = code;
-            _Group = group;
-            _IsInstanceParam = isInstanceParam;
-            _Value = CloudParameterUtils.GetDefaultParameterValueByValueType(CloudParameterUtils.ValueTypeByParameterType(parameterType));
+            if (_Value.ValueType != CloudParameterValueTypes.DOUBLE)
+            {
+                throw new System.Exception("Parameter value can not be double.");
+            }
+
+            if (unitTypeId != null)
+            {
+                // The value is converted from the given unit into the parameter's own unit, not
+                // into Revit internal units; with no unit given, it is taken as already being in
+                // that unit.
+                value = UnitUtils.Convert(value, unitTypeId, GetRevitType());
+            }
+            else
+            {
+                unitTypeId = UnitTypeId.General;
+            }
+
+            _Value.AsDouble = value;
+
+            UpdateRevitFamilyParameter();
+            UpdateRevitParameter();
         }
 
-        public override object Clone()
+        /// <summary>
+        /// Задать значение параметра Text
+        /// </summary>
+        /// <param name="value">Значение</param>
+        public void Set(string value)
         {
-            // The clone gets a fresh default value. The current value is not carried over.
-            return new DictCloudParameter(_Code, _ParameterType, _Group, _IsInstanceParam, _IsFormula);
+            if (_Value.ValueType != CloudParameterValueTypes.TEXT)
+            {
+                throw new System.Exception("Parameter value can not be text.");
+            }
+
+            _Value.AsText = value;
+
+            UpdateRevitFamilyParameter();
+            UpdateRevitParameter();
+        }
+
+        /// <summary>
+        /// Задать значение параметра Integer
+        /// </summary>
+        /// <param name="value">Значение</param>
+        public void Set(int value)
+        {
+            if (_Value.ValueType != CloudParameterValueTypes.INT)
+            {
+                throw new System.Exception("Parameter value can not integer.");
+            }
+
+            _Value.AsInt = value;
+
+            UpdateRevitFamilyParameter();
+            UpdateRevitParameter();
+        }
+
+        /// <summary>
+        /// Задать значение параметра Boolean
+        /// </summary>
+        /// <param name="value">Значение</param>
+        public void Set(bool value)
+        {
+            if (_Value.ValueType != CloudParameterValueTypes.BOOL)
+            {
+                throw new System.Exception("Parameter value can not be bool.");
+            }
+
+            _Value.AsBool = value;
+
+            UpdateRevitFamilyParameter();
+            UpdateRevitParameter();
+        }
+
+        /// <summary>
+        /// Задать значение параметра (Parameter) в элементе Revit
+        /// </summary>
+        /// <param name="param">Параметр-объект</param>
+        public void Set(Autodesk.Revit.DB.Parameter param)
+        {
+            // The branch is picked by the parameter type, not by the value that is currently
+            // stored.
+            switch (CloudParameterUtils.ValueTypeByParameterType(_ParameterType))
+            {
+                case CloudParameterValueTypes.DOUBLE:
+                    double value = param.AsDouble();
+                    Autodesk.Revit.DB.ForgeTypeId unitInternal = CloudParameterUtils.RevitInternalUnitsByParameterType(_ParameterType);
+                    if (unitInternal == UnitTypeId.General)
+                    {
+                        Set(value);
+                    }
+                    else
+                    {
+                        // Internal units are converted back to the parameter's unit, so the Set
+                        // overload above converts them into internal units again when it writes.
+                        Set(UnitUtils.ConvertFromInternalUnits(value, unitInternal));
+                    }
+                    break;
+                case CloudParameterValueTypes.INT:
+                    Set(param.AsInteger());
+                    break;
+                case CloudParameterValueTypes.BOOL:
+                    Set(param.AsInteger() != 0);
+                    break;
+                case CloudParameterValueTypes.TEXT:
+                    Set(param.AsString());
+                    break;
+            }
         }
     }
 }
