@@ -34,7 +34,7 @@ namespace ZalroZa.DB
         public CloudDocument(Document document)
         {
             _RevitDocument = document;
-            List<ExternalFileReference> linkedJednJExternalFileReferences = new List<ExternalFileReference>();
+            List<ExternalFileReference> linkedExternalFileReferences = new List<ExternalFileReference>();
             // Collects link instances in the host only. Links nested inside linked documents are
             // not walked.
             _LinkedInstances = new FilteredElementCollector(_RevitDocument)
@@ -55,7 +55,7 @@ namespace ZalroZa.DB
                 if (linkedDocument != null)
                 {
                     RevitLinkType rlType = document.GetElement(linkedInstance.GetTypeId()) as RevitLinkType;
-                    linkedJednJExternalFileReferences.Add(rlType.GetExternalFileReference());
+                    linkedExternalFileReferences.Add(rlType.GetExternalFileReference());
                 }
 
                 // Links are keyed by document title. When one linked file is placed several times,

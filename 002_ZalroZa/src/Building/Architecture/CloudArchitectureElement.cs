@@ -9,7 +9,7 @@ namespace ZalroZa.Building.Architecture
     /// </summary>
     abstract class CloudArchitectureElement : IJsonObject
     {
-        protected CloudArchitecture ez;
+        protected CloudArchitecture _Architecture;
         /// <summary>
         /// Starts as identity, so coordinates stay unchanged unless a subclass assigns a transform.
         /// </summary>
@@ -17,7 +17,7 @@ namespace ZalroZa.Building.Architecture
 
         public CloudArchitectureElement(CloudArchitecture architecture)
         {
-            ez = architecture;
+            _Architecture = architecture;
         }
 
         public abstract JObject ToJsonObject();

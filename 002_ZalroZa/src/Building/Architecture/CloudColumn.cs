@@ -76,52 +76,51 @@ namespace ZalroZa.Building.Architecture
                     // points and boxes are computed.
                     _Transform = _Transform.Multiply(_Architecture.MoveTransform);
                 }
-                // Колесо параметров
-                var wheelParameter = linkedElement
+                var baseOffsetParameter = linkedElement
                     .Element
                     .get_Parameter(
                     BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM);
 
-                if (wheelParameter != null)
+                if (baseOffsetParameter != null)
                 {
-                    _BaseOffset = wheelParameter.AsDouble();
+                    _BaseOffset = baseOffsetParameter.AsDouble();
                 }
 
-                var wheelTopLevelParameter = linkedElement
+                var topLevelParameter = linkedElement
                     .Element
                     .get_Parameter(
                         BuiltInParameter.FAMILY_TOP_LEVEL_PARAM
                     );
 
-                if (wheelTopLevelParameter != null && wheelTopLevelParameter.AsElementId() != ElementId.InvalidElementId)
+                if (topLevelParameter != null && topLevelParameter.AsElementId() != ElementId.InvalidElementId)
                 {
-                    Level? topLevel = revitDoc.GetElement(wheelTopLevelParameter.AsElementId()) as Level;
+                    Level? topLevel = revitDoc.GetElement(topLevelParameter.AsElementId()) as Level;
                     // topLevel is not null-checked; if the id resolves to a non-level, the
                     // exception lands in the catch below and the remaining top offset and height
                     // reads are skipped.
                     _TopLevelGuid = topLevel.UniqueId + (architecture.CloudDocument.GetDocId(linkedElement.Document));
                 }
 
-                var wheelTopLevelOffsetParameter = linkedElement
+                var topOffsetParameter = linkedElement
                     .Element
                     .get_Parameter(
                         BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM
                     );
 
-                if (wheelTopLevelOffsetParameter != null)
+                if (topOffsetParameter != null)
                 {
-                    _TopOffset = wheelTopLevelOffsetParameter.AsDouble();
+                    _TopOffset = topOffsetParameter.AsDouble();
 
                 }
 
-                var wheelHeightParameter = linkedElement
+                var heightParameter = linkedElement
                     .Element
                     .get_Parameter(
                     BuiltInParameter.FAMILY_HEIGHT_PARAM);
 
-                if (wheelHeightParameter != null)
+                if (heightParameter != null)
                 {
-                    _Height = wheelHeightParameter.AsDouble();
+                    _Height = heightParameter.AsDouble();
                 }
             }
             catch { }
@@ -135,8 +134,8 @@ namespace ZalroZa.Building.Architecture
             _BoundingBox = boundingDictionary["standard"];
 
             // Сбор горизонтальных рёбер геометрии объекта
-            var optionsion = new Options();
-            GeometryElement? element = linkedElement.Element.get_Geometry(optionsion);
+            var options = new Options();
+            GeometryElement? element = linkedElement.Element.get_Geometry(options);
 
             if (element != null)
             {

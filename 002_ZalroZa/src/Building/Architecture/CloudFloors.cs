@@ -269,14 +269,14 @@ namespace ZalroZa.Building.Architecture
         /// </summary>
         private List<CloudElement> CollectAreas(CloudFloor cloudFloor)
         {
-            var uniqueLevels = new FilteredElementCollector(_Architecture.CloudDocument.RevitDocument)
+            var areas = new FilteredElementCollector(_Architecture.CloudDocument.RevitDocument)
                 .OfCategory(BuiltInCategory.OST_Areas)
                 .ToElements();
 
             List<CloudElement> lstNew = new List<CloudElement>();
 
             SortedDictionary<int, CloudElement> sortedAreas = new SortedDictionary<int, CloudElement>();
-            foreach (Element instance in uniqueLevels)
+            foreach (Element instance in areas)
 
             {
                 if (instance != null && ((Area)instance).Level != null && ((Area)instance).Level.UniqueId != null 
@@ -308,9 +308,9 @@ namespace ZalroZa.Building.Architecture
                     };
             }
 
-            foreach (var koll in sortedAreas)
+            foreach (var entry in sortedAreas)
             {
-                lstNew.Add(koll.Value);
+                lstNew.Add(entry.Value);
             }
 
             return lstNew;

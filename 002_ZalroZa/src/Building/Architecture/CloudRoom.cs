@@ -263,10 +263,10 @@ namespace ZalroZa.Building.Architecture
             // inside it is the face with the largest area, and its edge loops become the boundary
             // loops.
             KeyValuePair<double, SortedDictionary<double, Face>> pair = p.First();
-            foreach (EdgeArray edgar in pair.Value.Last().Value.EdgeLoops)
+            foreach (EdgeArray edgeLoop in pair.Value.Last().Value.EdgeLoops)
             {
                 List<Curve> boundariesLoop = new List<Curve>();
-                foreach (Edge k in edgar)
+                foreach (Edge k in edgeLoop)
                 {
                     boundariesLoop.Add(k.AsCurve());
                 }
@@ -348,7 +348,7 @@ namespace ZalroZa.Building.Architecture
                     { "getSpaceVolume", _GetSpaceVolume },
                     { "topElevationFixed", _TopElevationFixed },
 
-                    {  "infiltration", SpaceProperties()},
+                    {  "infiltration", OutsideAirIntake()},
                     {  "heatingLoad", DesignHeatingLoad()},
                     {  "additionalHeatingLoad", AdditionalHeatingLoad()},
                     {  "additionalCoolingLoad", AdditionalCoolingLoad()},
@@ -475,7 +475,7 @@ namespace ZalroZa.Building.Architecture
         /// Reads the outside air intake parameter, which is exported under the "infiltration" key.
         /// It is 0 when the parameter is missing.
         /// </summary>
-        double SpaceProperties()
+        double OutsideAirIntake()
         {
             double inf = 0;
             try { inf = (LinkedElement.GetParameter(CloudParameters.HCP_OUTSIDE_AIR_INTAKE)).Value.AsDouble; }
@@ -507,76 +507,76 @@ namespace ZalroZa.Building.Architecture
         /// </summary>
         double AdditionalHeatingLoad()
         {
-            double ahl = 0;
-            try { ahl = (LinkedElement.GetParameter(CloudParameters.HCP_ADDITIONAL_HEATING_LOAD)).Value.AsDouble; }
+            double res = 0;
+            try { res = (LinkedElement.GetParameter(CloudParameters.HCP_ADDITIONAL_HEATING_LOAD)).Value.AsDouble; }
             catch
             {
             }
 
-            return ahl;
+            return res;
         }
 
         double AdditionalCoolingLoad()
         {
-            double ahl = 0;
-            try { ahl = (LinkedElement.GetParameter(CloudParameters.HCP_ADDITIONAL_COOLING_LOAD)).Value.AsDouble; }
+            double res = 0;
+            try { res = (LinkedElement.GetParameter(CloudParameters.HCP_ADDITIONAL_COOLING_LOAD)).Value.AsDouble; }
             catch { }
 
-            return ahl;
+            return res;
         }
 
         double SummerTemperature()
         {
-            double ahl = 0;
-            try { ahl = (LinkedElement.GetParameter(CloudParameters.HCP_SPATIAL_ELEMENT_SUMMER_TEMPERATURE)).Value.AsDouble; }
+            double res = 0;
+            try { res = (LinkedElement.GetParameter(CloudParameters.HCP_SPATIAL_ELEMENT_SUMMER_TEMPERATURE)).Value.AsDouble; }
             catch { }
 
-            return ahl;
+            return res;
         }
 
         double WinterTemperature()
         {
-            double ahl = 0;
-            try { ahl = (LinkedElement.GetParameter(CloudParameters.HCP_SPATIAL_ELEMENT_WINTER_TEMPERATURE)).Value.AsDouble; }
+            double res = 0;
+            try { res = (LinkedElement.GetParameter(CloudParameters.HCP_SPATIAL_ELEMENT_WINTER_TEMPERATURE)).Value.AsDouble; }
             catch { }
 
-            return ahl;
+            return res;
         }
 
         double SensibleCoolingLoadPerPerson()
         {
-            double ahl = 0;
-            try { ahl = (LinkedElement.GetParameter(CloudParameters.HCP_SENSIBLE_COOLING_LOAD_PER_PERSON)).Value.AsDouble; }
+            double res = 0;
+            try { res = (LinkedElement.GetParameter(CloudParameters.HCP_SENSIBLE_COOLING_LOAD_PER_PERSON)).Value.AsDouble; }
             catch { }
 
-            return ahl;
+            return res;
         }
 
         double LatentCoolingLoadPerPerson()
         {
-            double ahl = 0;
-            try { ahl = (LinkedElement.GetParameter(CloudParameters.HCP_LATENT_COOLING_LOAD_PER_PERSON)).Value.AsDouble; }
+            double res = 0;
+            try { res = (LinkedElement.GetParameter(CloudParameters.HCP_LATENT_COOLING_LOAD_PER_PERSON)).Value.AsDouble; }
             catch { }
 
-            return ahl;
+            return res;
         }
 
         double LightingLoad()
         {
-            double ahl = 0;
-            try { ahl = (LinkedElement.GetParameter(CloudParameters.HCP_LIGHTING_LOAD)).Value.AsDouble; }
+            double res = 0;
+            try { res = (LinkedElement.GetParameter(CloudParameters.HCP_LIGHTING_LOAD)).Value.AsDouble; }
             catch { }
 
-            return ahl;
+            return res;
         }
 
         double EquipmentLoad()
         {
-            double ahl = 0;
-            try { ahl = (LinkedElement.GetParameter(CloudParameters.HCP_ELECTRIC_EQUIPMENT_LOAD)).Value.AsDouble; }
+            double res = 0;
+            try { res = (LinkedElement.GetParameter(CloudParameters.HCP_ELECTRIC_EQUIPMENT_LOAD)).Value.AsDouble; }
             catch { }
 
-            return ahl;
+            return res;
         }
 
         bool DistributeLoad()

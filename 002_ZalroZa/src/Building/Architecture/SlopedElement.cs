@@ -380,7 +380,7 @@ namespace ZalroZa.Building.Architecture
 
             //Current local cloud coordinate system
 
-            List<CurveLoop> test = new List<CurveLoop>();
+            List<CurveLoop> profileLoops = new List<CurveLoop>();
             CurveLoop curveLoop1 = new CurveLoop();
 
             curveLoop1.Append(Line.CreateBound(vecMinMin, vecMaxMin));
@@ -388,7 +388,7 @@ namespace ZalroZa.Building.Architecture
             curveLoop1.Append(Line.CreateBound(vecMaxMax, vecMinMax));
             curveLoop1.Append(Line.CreateBound(vecMinMax, vecMinMin));
 
-            test.Add(curveLoop1);
+            profileLoops.Add(curveLoop1);
 
             // Flips any normal whose Z is below 1e-8, so the extrusion always grows upward or
             // sideways. A horizontal normal (Z exactly 0) is also negated, so the side the opening
@@ -398,7 +398,7 @@ namespace ZalroZa.Building.Architecture
                 directionVector = directionVector.Negate();
             }
 
-            FacesContainer openingFacesContainer = GeometryUtils.GetSolidFaces(GeometryCreationUtilities.CreateExtrusionGeometry(test, directionVector, width), GeometryUtils.FacesType.ALL_FACES, elementId);
+            FacesContainer openingFacesContainer = GeometryUtils.GetSolidFaces(GeometryCreationUtilities.CreateExtrusionGeometry(profileLoops, directionVector, width), GeometryUtils.FacesType.ALL_FACES, elementId);
 
             // Keeps only the largest top face of the generated box. An extrusion can yield several
             // faces classed as top, and the element must export a single upper surface.

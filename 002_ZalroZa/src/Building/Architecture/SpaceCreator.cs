@@ -1290,7 +1290,7 @@ namespace ZalroZa.Building.Architecture
         private Dictionary<int, Dictionary<int, CloudRoom>> GetSpacesInDocument(List<int> ids)
         {
             Dictionary<int, bool> taken = new Dictionary<int, bool>();
-            Dictionary<int, Dictionary<int, CloudRoom>> reval = new Dictionary<int, Dictionary<int, CloudRoom>>();
+            Dictionary<int, Dictionary<int, CloudRoom>> spacesByLevel = new Dictionary<int, Dictionary<int, CloudRoom>>();
             foreach (var room in _Document.GetElements(BuiltInCategory.OST_MEPSpaces, "", false,true))
             {
                 try
@@ -1333,9 +1333,9 @@ namespace ZalroZa.Building.Architecture
                             if (!taken.ContainsKey(space.Id))
                             {
                                 taken.Add(space.Id, false);
-                                if (!reval.ContainsKey(lvl.Value.Id))
-                                    reval.Add(lvl.Value.Id, new Dictionary<int, CloudRoom>());
-                                reval[lvl.Value.Id].Add(space.Id, space);
+                                if (!spacesByLevel.ContainsKey(lvl.Value.Id))
+                                    spacesByLevel.Add(lvl.Value.Id, new Dictionary<int, CloudRoom>());
+                                spacesByLevel[lvl.Value.Id].Add(space.Id, space);
                             }
                         }
                     }
@@ -1347,7 +1347,7 @@ namespace ZalroZa.Building.Architecture
                 }
             }
 
-            return reval;
+            return spacesByLevel;
         }
 
         /// <summary>
@@ -1449,9 +1449,9 @@ namespace ZalroZa.Building.Architecture
             if (!_SpacesByLevels.ContainsKey(linkedLevel.Id))
                 return;
 
-            foreach (var spaceLob in _SpacesByLevels[linkedLevel.Id])
+            foreach (var space in _SpacesByLevels[linkedLevel.Id])
             {
-                if (spaceLob.OriginalPoly.IsPointInPolygon(roomPoint))
+                if (space.OriginalPoly.IsPointInPolygon(roomPoint))
                     throw new Exception(Messages.SpaceCreationSpaceAlreadyExists);
             }
         }

@@ -308,12 +308,12 @@ namespace ZalroZa.Building.EnergyAnalysis
             const double deltaAngle = 0.00000001;
             // AngleTo returns an unsigned angle between 0 and PI, which is why the two ends of
             // that range are tested.
-            var sp = normal.AngleTo(new Autodesk.Revit.DB.XYZ(0, 0, 1));
+            var angleToZ = normal.AngleTo(new Autodesk.Revit.DB.XYZ(0, 0, 1));
             // Horizontal means the normal is parallel to +Z (angle near 0, an upward-facing
             // surface such as a roof) or antiparallel (angle near PI, a downward-facing one such
             // as a floor underside); both count, so the flag does not say which way the surface
             // faces. Otherwise IsHorizontal keeps its default of false.
-            if ((sp < deltaAngle) || (Math.Abs(sp - Math.PI) < deltaAngle))
+            if ((angleToZ < deltaAngle) || (Math.Abs(angleToZ - Math.PI) < deltaAngle))
             {
                 // the surface is horizontal
                 IsHorizontal = true;

@@ -35,7 +35,7 @@ namespace ZalroZa.Interface.Commands.Project
                 Document groupDoc = revit.Application.ActiveUIDocument.Document.Application.OpenDocumentFile(filename2);
 
                 // collect all elements in the source document we will copy
-                var elideFilter = new LogicalOrFilter(new List<ElementFilter>()
+                var copyFilter = new LogicalOrFilter(new List<ElementFilter>()
                 {
                     new ElementCategoryFilter( BuiltInCategory.OST_FlexPipeCurves),
                     new ElementCategoryFilter( (BuiltInCategory)(-2008071)),
@@ -50,7 +50,7 @@ namespace ZalroZa.Interface.Commands.Project
                 });
                 // Only instances are collected; element types come across with the copy as
                 // dependencies of the copied instances.
-                ICollection<ElementId> copiedElements = new FilteredElementCollector(groupDoc).WherePasses(elideFilter).WhereElementIsNotElementType().ToElementIds();
+                ICollection<ElementId> copiedElements = new FilteredElementCollector(groupDoc).WherePasses(copyFilter).WhereElementIsNotElementType().ToElementIds();
 
                 // Gather all pre-existing copies of the source group in the target document.
                 var existingGroupTypes = new FilteredElementCollector(document)
