@@ -1,5 +1,3 @@
-using kPoint4d = System.Drawing.Point;
-
 namespace ZalroZa.Library;
 
 /// <summary>

@@ -2,7 +2,6 @@ using ZalroZa.Library;
 using Autodesk.Revit.DB;
 using Newtonsoft.Json.Linq;
 using ZalroZa.Resources;
-using Vertex = Autodesk.Revit.DB.XYZ;
 
 namespace ZalroZa.Utils
 {

@@ -7,7 +7,6 @@ using ZalroZa.Library.Interfaces;
 using ZalroZa.Parameters;
 using ZalroZa.Utils;
 using Parameter = Autodesk.Revit.DB.Parameter;
-using Vertex = Autodesk.Revit.DB.XYZ;
 
 namespace ZalroZa.Building.SplitArchitecture
 {
