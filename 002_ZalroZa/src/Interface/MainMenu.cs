@@ -167,10 +167,8 @@ namespace ZalroZa.Interface
         /// </summary>
         private static string GetFullClassName(System.Type type)
         {
-            string eventName = type?.FullName
+            return type?.FullName
                 ?? throw new System.ArgumentNullException(nameof(type));
-
-            return eventName;
         }
     }
 }

@@ -88,16 +88,11 @@ namespace ZalroZa.Library
         public double DistanceTo(Vector v)
         {
             // Calculate the Euclidean distance between the two vectors
-            var distance = (this - v).Length;
-
-            // Return that value
-            return distance;
+            return (this - v).Length;
         }
         public double DotProduct(Vector v)
         {
-            var dotProduct = (this.X * v.X + this.Y * v.Y + this.Z * v.Z);
-
-            return dotProduct;
+            return this.X * v.X + this.Y * v.Y + this.Z * v.Z;
         }
         public double AngleTo(Vector v)
         {
@@ -108,9 +103,7 @@ namespace ZalroZa.Library
             // The cosine is rounded to two decimals before Acos, so small floating drift just past
             // ±1 cannot yield NaN; the price is coarse angles, e.g. a cosine of 0.996 becomes 1.0
             // and the angle 0.
-            double angleBetween = Math.Acos(Math.Round(cosO, 2));
-
-            return angleBetween;
+            return Math.Acos(Math.Round(cosO, 2));
         }
         public bool IsCollinearTo(Vector v)
         {

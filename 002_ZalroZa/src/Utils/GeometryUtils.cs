@@ -624,7 +624,7 @@ namespace ZalroZa.Utils
                 // on the opposite side that differs from the main profile is not kept in the
                 // result.
                 return GeometryCreationUtilities.CreateExtrusionGeometry(
-                    (IList<CurveLoop>)profileLoops,
+                    profileLoops,
                     directedExtrusionAxis,
                     absoluteHeight);
             }
@@ -689,7 +689,7 @@ namespace ZalroZa.Utils
             try
             {
                 return GeometryCreationUtilities.CreateExtrusionGeometry(
-                    (IList<CurveLoop>)profileLoops,
+                    profileLoops,
                     directedExtrusionAxis,
                     absoluteHeight);
             }
@@ -2027,7 +2027,7 @@ namespace ZalroZa.Utils
                 if (geometryObject is GeometryInstance)
                 {
                     GeometryInstance geomInstance = (GeometryInstance)geometryObject;
-                    GeometryElement geometryElementInstance = ((GeometryInstance)geometryObject).GetInstanceGeometry();
+                    GeometryElement geometryElementInstance = geomInstance.GetInstanceGeometry();
 
                     foreach (GeometryObject geometryObjectInstance in geometryElementInstance)
                     {

@@ -399,7 +399,7 @@ namespace ZalroZa.Building.Architecture
             double offsetZ = elementLevel.Elevation;
 
             BoundingBoxXYZ bbox = BoundingBox;
-            XYZ centerPoint = (Line.CreateBound(bbox.Min, bbox.Max) as Curve).Evaluate(0.5, true);
+            XYZ centerPoint = Line.CreateBound(bbox.Min, bbox.Max).Evaluate(0.5, true);
             Vector vectorCenterPoint = new Vector(centerPoint);
             vectorCenterPoint = new Vector(vectorCenterPoint.X, vectorCenterPoint.Y, offsetZ);
 

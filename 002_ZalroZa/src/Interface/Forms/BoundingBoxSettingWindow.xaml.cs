@@ -48,7 +48,6 @@ public partial class BoundingBoxSettingWindow : Window
         ClearButton.Content = Labels.WindowClearButton;
         VerticalBoundLabel.Content = Labels.BoundingBoxVerticalBounds;
         TopBoundLabel.Content = Labels.BoundingBoxTopLevel;
-        TopBoundLabel.Content = Labels.BoundingBoxTopLevel;
         BottomBoundLabel.Content = Labels.BoundingBoxBottomLevel;
         ClearLevelsButton.Content = Labels.WindowClearButton;
         OkButton.Content = Labels.WindowOKButton;

@@ -125,7 +125,6 @@ namespace ZalroZa.Interface.Commands.Project
                             // A snap value of zero means no object snaps are offered while picking
                             // points.
                             Autodesk.Revit.UI.Selection.ObjectSnapTypes snapTypes = 0;
-                            snapTypes = 0;
                             XYZ placementPoint = revit.Application.ActiveUIDocument.Selection.PickPoint(snapTypes);
                             document.Create.PlaceGroup(placementPoint, newGroupType);
                         }
