@@ -112,7 +112,7 @@ namespace ZalroZa.Utils
 		/// box around the rotated one. Rotating a 0..1 cube by 45 degrees about Z gives X from
 		/// about -0.71 to 0.71.
 		/// </summary>
-		private static BoundingBoxXYZ TransformBoundingBox(BoundingBoxXYZ sourceBox, Transform transform)
+		internal static BoundingBoxXYZ TransformBoundingBox(BoundingBoxXYZ sourceBox, Transform transform)
 		{
 			var corners = new XYZ[] {
 				new XYZ(sourceBox.Min.X, sourceBox.Min.Y, sourceBox.Min.Z),

@@ -2315,16 +2315,6 @@ namespace ZalroZa.Utils
             return bbox;
         }
 
-        private static BoundingBoxXYZ TransformBoundingBox(BoundingBoxXYZ box, Transform transform)
-        {
-            var corners = new List<XYZ>();
-            foreach (double x in new[] { box.Min.X, box.Max.X })
-                foreach (double y in new[] { box.Min.Y, box.Max.Y })
-                    foreach (double z in new[] { box.Min.Z, box.Max.Z })
-                        corners.Add(transform.OfPoint(new XYZ(x, y, z)));
-            return ComputeBoundingBoxXYZFromPoints(corners);
-        }
-
         /// <summary>
         /// geometry, computed, standard и их трансформации, притом не в центре координат
         /// </summary>
@@ -2347,7 +2337,7 @@ namespace ZalroZa.Utils
                 geometryBbox = ge.GetBoundingBox();
                 if (geometryBbox != null)
                 {
-                    geometryBbox = TransformBoundingBox(geometryBbox, transform);
+                    geometryBbox = ElementsGetter.TransformBoundingBox(geometryBbox, transform);
                 }
             }
             // All three keys are always present, and their values may be null.
@@ -2357,7 +2347,7 @@ namespace ZalroZa.Utils
             BoundingBoxXYZ computedBbox = TryComputeBoundingBox(element.Element);
             if (computedBbox != null)
             {
-                computedBbox = TransformBoundingBox(computedBbox, transform);
+                computedBbox = ElementsGetter.TransformBoundingBox(computedBbox, transform);
             }
             result.Add("computed", computedBbox);
 
@@ -2370,7 +2360,7 @@ namespace ZalroZa.Utils
                 standardBbox = element.Element.get_BoundingBox(activeView);
                 if (standardBbox != null)
                 {
-                    standardBbox = TransformBoundingBox(standardBbox, transform);
+                    standardBbox = ElementsGetter.TransformBoundingBox(standardBbox, transform);
                 }
             }
             catch { }
