@@ -95,6 +95,26 @@ namespace ZalroZa.Parameters
                             );
             ParameterUtils.BindSharedParameterToCategory(RuntimeSettings.Current.UIApp,
                             new List<BuiltInCategory>() { BuiltInCategory.OST_MEPSpaces, BuiltInCategory.OST_Rooms },
+                            CloudParametersDictionary.Instance[CloudParameters.HCP_SENSIBLE_COOLING_LOAD_PER_PERSON],
+                            true
+                            );
+            ParameterUtils.BindSharedParameterToCategory(RuntimeSettings.Current.UIApp,
+                            new List<BuiltInCategory>() { BuiltInCategory.OST_MEPSpaces, BuiltInCategory.OST_Rooms },
+                            CloudParametersDictionary.Instance[CloudParameters.HCP_LATENT_COOLING_LOAD_PER_PERSON],
+                            true
+                            );
+            ParameterUtils.BindSharedParameterToCategory(RuntimeSettings.Current.UIApp,
+                            new List<BuiltInCategory>() { BuiltInCategory.OST_MEPSpaces, BuiltInCategory.OST_Rooms },
+                            CloudParametersDictionary.Instance[CloudParameters.HCP_LIGHTING_LOAD],
+                            true
+                            );
+            ParameterUtils.BindSharedParameterToCategory(RuntimeSettings.Current.UIApp,
+                            new List<BuiltInCategory>() { BuiltInCategory.OST_MEPSpaces, BuiltInCategory.OST_Rooms },
+                            CloudParametersDictionary.Instance[CloudParameters.HCP_ELECTRIC_EQUIPMENT_LOAD],
+                            true
+                            );
+            ParameterUtils.BindSharedParameterToCategory(RuntimeSettings.Current.UIApp,
+                            new List<BuiltInCategory>() { BuiltInCategory.OST_MEPSpaces, BuiltInCategory.OST_Rooms },
                             CloudParametersDictionary.Instance[CloudParameters.HCP_NUMBER_OF_PEOPLE],
                             true
                             );

@@ -55,7 +55,7 @@ public partial class SectionSelectionPanel
         Dictionary<string, bool> sectionNamesDictionary = new Dictionary<string, bool>();
         foreach (CloudElement element in elements)
         {
-            DictCloudParameter sectionNameParameter = null;
+            DictCloudParameter sectionNameParameter = element.GetParameter(CloudParameters.HCP_SPATIAL_ELEMENT_SECTION_NAME);
             if (sectionNameParameter.Value.AsText != "")
             {
                 string sectionName = sectionNameParameter.Value.AsText;

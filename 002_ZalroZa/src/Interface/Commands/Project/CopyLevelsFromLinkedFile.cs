@@ -66,7 +66,9 @@ namespace ZalroZa.Interface.Commands.Project
                                 {
                                     transaction.Start();
                                     Level level =Level.Create(mainDocument.RevitDocument, c.ElementTransform.Origin.Z + room.Level.ProjectElevation);
-                                    level.Name = room.Level.Name;
+                                    // A name already taken by another host level keeps the new
+                                    // level's default name, so the level is still created.
+                                    try { level.Name = room.Level.Name; } catch { }
 
                                       
 
